@@ -1,0 +1,152 @@
+using System;
+using System.Management;
+using System.Collections.Generic;
+using Business;
+
+namespace RenvoVel
+{
+    /// <summary>
+    /// Objeto que manipula os métodos do Windows Management Instrumentation - WMI
+    /// </summary>
+    public static class WMIMethodsController
+    {
+        /// <summary>
+        /// Executa o DefragAnalysis nos volumes que não são de sistema
+        /// </summary>
+        /// <returns>Lista de dicionário com os volumes para os quais o DefragAnalysis não recomenda a defragmentação de arquivos</returns>
+        public static List<Dictionary<string, string>> DefragAnalyzeVolumes()
+        {
+            List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
+            Dictionary<string, string> dict = new Dictionary<string, string>();
+
+            try
+            {
+                ManagementObjectSearcher managementSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT Caption,BootVolume,DeviceID,DriveType,FileSystem,FreeSpace,Capacity,Label,SystemVolume FROM Win32_Volume where SystemVolume='False'");
+
+                foreach (ManagementObject management in managementSearcher.Get())
+                {
+                    dict.Add("Caption", Util.GetValue(management["Caption"]));
+                    dict.Add("BootVolume", Util.GetValue(management["BootVolume"]));
+                    dict.Add("DeviceID", Util.GetValue(management["DeviceID"]));
+                    dict.Add("DriveType", Util.GetValue(management["DriveType"]));
+                    dict.Add("FileSystem", Util.GetValue((object)Util.GetValue(management["FileSystem"])));
+                    dict.Add("FreeSpace", Util.GetValue(management["FreeSpace"]));
+                    dict.Add("Capacity", Util.GetValue(management["Capacity"]));
+                    dict.Add("Label", Util.GetValue(management["Label"]));
+                    dict.Add("SystemVolume", Util.GetValue(management["SystemVolume"]));
+
+                    dict.Add("DIV", "DIV");
+
+                    string deviceId = Util.GetValue(management["DeviceID"]).ToString();
+
+                    if (deviceId != string.Empty)
+                    {
+                        Dictionary<string, string> defrag = DefragAnalyzer(deviceId)[0];
+
+                        if (defrag["DefragRecommended"] == "False")
+                        {
+                            list.Add(dict);
+                        }
+                    }
+
+                    dict = new Dictionary<string, string>();
+                }
+
+                return list;
+            }
+            catch (ManagementException ex)
+            {
+                dict.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                list.Add(dict);
+
+                return list;
+            }
+        }
+
+        /// <summary>
+        /// Executa o DefragAnalysis no volume informado
+        /// </summary>
+        /// <returns>Dicionário identificando se a defragmentação é recomendada para o volume</returns>
+        public static List<Dictionary<string, string>> DefragAnalyzer(string VolumeId)
+        {
+            List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
+            Dictionary<string, string> dict = new Dictionary<string, string>();
+
+            try
+            {
+                string escapedVolumeId = (VolumeId ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'");
+                ManagementObject classInstance = new ManagementObject("root\\CIMV2", "Win32_Volume.DeviceID='" + escapedVolumeId + "'", null);
+                ManagementBaseObject outParams = classInstance.InvokeMethod("DefragAnalysis", null, null);
+
+                dict.Add("DefragRecommended", Util.GetValue(outParams["DefragRecommended"]));
+                dict.Add("ReturnValue", Util.GetValue(outParams["ReturnValue"]));
+
+                list.Add(dict);
+                dict = new Dictionary<string, string>();
+
+                return list;
+            }
+            catch (ManagementException ex)
+            {
+                dict.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                list.Add(dict);
+
+                return list;
+            }
+        }
+
+        /// <summary>
+        /// Executa o netplwiz para a configuração das senhas das contas de usuário
+        /// </summary>
+        /// <returns>Listar de dicionário identificando se a User Account executou com sucesso</returns>
+        public static List<Dictionary<string, string>> UserAccountPassword()
+        {
+            List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
+            Dictionary<string, string> dict = new Dictionary<string, string>();
+
+            try
+            {
+                list = ExecuteEXE("netplwiz.exe");
+
+                return list;
+            }
+            catch (ManagementException ex)
+            {
+                dict.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                list.Add(dict);
+
+                return list;
+            }
+        }
+
+
+        private static List<Dictionary<string, string>> ExecuteEXE(string strEXE)
+        {
+            List<Dictionary<string, string>> list = new List<Dictionary<string, string>>();
+            Dictionary<string, string> dict = new Dictionary<string, string>();
+
+            try
+            {
+                object[] args = new object[1];
+                args[0] = strEXE;
+                var connOptions = new ConnectionOptions { EnablePrivileges = true };
+                ManagementScope scope = new ManagementScope(@"\\.\root\cimv2", connOptions);
+                ManagementClass classInstance = new ManagementClass(scope, new ManagementPath("Win32_Process"), new ObjectGetOptions());
+                classInstance.InvokeMethod("Create", args);
+
+                dict.Add("Run", "true");
+
+                list.Add(dict);
+
+                return list;
+            }
+            catch (ManagementException ex)
+            {
+                dict.Add("ERRO", ex.Message + " - " + ex.StackTrace);
+                list.Add(dict);
+
+                return list;
+            }
+        }
+    }
+}
