@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Management;
-using System.Management.Automation;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;

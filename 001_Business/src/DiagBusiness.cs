@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using WindowsRegistry;
 using System.Diagnostics;
+using Util;
 
 namespace Business
 {
@@ -230,7 +231,7 @@ namespace Business
                 }
                 else if (proc.Contains(LORRILIA_CULTURE_PREFIX))
                 {
-                    Util.RunApplication(GetLORRILIAPath(), LORRILIA_HW_SCAN_ARGS,false);
+                    Util.RunApplication(Path.Combine(GetLORRILIAPath(), LORRILIA_APPLICATION_ID), LORRILIA_HW_SCAN_ARGS,false);
                 }
                 else if (proc.Contains(LORRILIA_UPDATE_STATUS_ARGS) || proc.Contains(LORRILIA_REBOOT_COUNT_ARGS) || proc.Contains(LORRILIA_CAN_UPDATE_ARGS))
                 {
@@ -242,7 +243,7 @@ namespace Business
                         pc[0].WaitForExit();
                     }
 
-                    Util.RunApplication(GetLORRILIAPath(), LORRILIA_HW_SCAN_ARGS, false);
+                    Util.RunApplication(Path.Combine(GetLORRILIAPath(), LORRILIA_APPLICATION_ID), LORRILIA_HW_SCAN_ARGS, false);
                 }
 
             } 

@@ -1,4 +1,3 @@
-using Business.PerformanceMonitorApp;
 using Entity;
 using System;
 using System.Collections.Generic;

@@ -22,14 +22,14 @@ namespace Business.SystemInfo
             {
                 var dic = new Dictionary<string, string>();
 
-                dic["Name"] = Util.Util.GetValue(mo["Caption"]);
-                dic["Manufacturer"] = Util.Util.GetValue(mo["Caption"]);
+                dic["Name"] = Util.GetValue(mo["Caption"]);
+                dic["Manufacturer"] = Util.GetValue(mo["Caption"]);
                 dic["DeviceVersion"] = "";
                 dic["USBVersion"] = "";
                 dic["USBDeviceSpeed"] = "";
-                dic["Driver"] = Util.Util.GetValue(mo["Caption"]);
-                dic["DriverProvider"] = Util.Util.GetValue(mo["Caption"]);
-                dic["DriverVersion"] = Util.Util.GetValue(mo["Caption"]);
+                dic["Driver"] = Util.GetValue(mo["Caption"]);
+                dic["DriverProvider"] = Util.GetValue(mo["Caption"]);
+                dic["DriverVersion"] = Util.GetValue(mo["Caption"]);
                 dic["DIV"] = "DIV";
                 
                 d.Add(dic);

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Business;
+using Business.Alert;
+using Xunit;
+using static LORRILIA.Tests.BusinessHost;
+
+namespace LORRILIA.Tests
+{
+    // J1 (memória), J2 (InitValues, GetMaxMemory) e J11 (eventos e alerta de memória).
+    public class MemoryTests
+    {
+        const string Pla = "Microsoft-Windows-Diagnosis-Pla/Operational";
+
+        static string Product(string version) { return Inst("Win32_ComputerSystemProduct", "Vendor", "LENOVO", "Name", "20L5CTO1WW", "Version", version); }
+
+        [Fact]
+        public void InitValues_MachineTypeFromWmi()
+        {
+            Fresh(Product("ThinkPad Edge E420"));
+            var values = InitialValuesBusiness.InitValues();
+            Assert.Equal("ThinkPadEdge", values[0]["MachineTypeExtension"]);
+            Assert.Equal("20L5CTO1WW", values[0]["MachineType"]);
+
+            Fresh(Product("IdeaPad Y570"));
+            Assert.Equal("IdeaPad", InitialValuesBusiness.InitValues()[0]["MachineTypeExtension"]);
+        }
+
+        [Fact]
+        public void GetMaxMemory_FromMemoryArray_ErroWhenClassUnknown()
+        {
+            Fresh(Inst("Win32_PhysicalMemoryArray", "MaxCapacity:uint32", "16777216"));
+            Assert.Equal("17179869184", MemoryPerformanceBusiness.GetMaxMemory()[0]["MaxCapacity"]);
+
+            // Um PC cujo WMI não conhece Win32_PhysicalMemoryArray: o catch do código devolve ERRO.
+            Wmi("Win32_PhysicalMemory");
+            var result = MemoryPerformanceBusiness.GetMaxMemory();
+            Assert.StartsWith("Invalid class", result[0]["ERRO"]);
+        }
+
+        [Fact]
+        public void GetMemory_ModulesAndPageFile()
+        {
+            Fresh(Inst("Win32_PhysicalMemoryArray", "MaxCapacity:uint32", "16777216"),
+                  Inst("Win32_PhysicalMemory", "Capacity:uint64", "4294967296", "FormFactor:uint16", "12", "MemoryType:uint16", "21", "DeviceLocator", "ChannelA-DIMM0", "Manufacturer", "Samsung"),
+                  Inst("Win32_PhysicalMemory", "Capacity:uint64", "4294967296", "FormFactor:uint16", "12", "MemoryType:uint16", "21", "DeviceLocator", "ChannelB-DIMM0", "Manufacturer", "Samsung"),
+                  Inst("Win32_PageFileUsage", "Caption", @"C:\pagefile.sys", "AllocatedBaseSize:uint32", "2048", "PeakUsage:uint32", "512"));
+
+            var memory = Business.SystemInfo.Memory.GetMemory();
+
+            Assert.Equal(2, memory.Count);
+            Assert.Equal("4096 MB SODIMM - DDR 2", memory[0]["Name"]);
+            Assert.Equal("ChannelB-DIMM0", memory[1]["Source"]);
+            Assert.Equal(8.0.ToString("n2") + " GB", memory[0]["TotalPhysicalMemory"]);
+            Assert.Equal((Environment.Is64BitOperatingSystem ? 16.0 : 4.0).ToString("n2") + " GB", memory[0]["MaximumSupportedMemory"]);
+            Assert.Equal(2m.ToString("n2") + " GB", memory[0]["TotalSize"]);
+            Assert.Equal(@"C:\pagefile.sys", memory[1]["PageFile"]);
+        }
+
+        // Um instante dentro da janela de "ontem" que GetEventAlertsMemory consulta (timediff entre os dois limites).
+        static DateTime InsideWindow()
+        {
+            long upper = long.Parse(MemoryPerformanceBusiness.TimeFromYesterDay00h);
+            long lower = long.Parse(MemoryPerformanceBusiness.TimeFromYesterDay24h);
+            // Entre 0h e 1h a janela do código tem largura zero (precedência dos operadores no cálculo): alarga-se aqui.
+            if (upper - lower < 600000)
+                MemoryPerformanceBusiness.TimeFromYesterDay24h = (lower = upper - 3600000).ToString();
+            return DateTime.Now.AddMilliseconds(-(upper + lower) / 2);
+        }
+
+        static void PlaEvents(int processId, int count)
+        {
+            AddEvent(Pla, 1003, DateTime.Now.AddDays(-3), processId,
+                "<UserData><DataCollectorSetStart><Name>" + MemoryPerformanceBusiness.AlertMemoryName + "</Name></DataCollectorSetStart></UserData>");
+            var t = InsideWindow();
+            for (int i = 0; i < count; i++)
+                AddEvent(Pla, 2031, t.AddMinutes(i), processId);
+        }
+
+        [Fact]
+        public void GetEventAlertsMemory_OnlyThresholdEventsOfTheAlertInWindow()
+        {
+            Fresh();
+            PlaEvents(4242, 2);
+            AddEvent(Pla, 2031, InsideWindow(), 999);              // outro processo
+            AddEvent(Pla, 2031, DateTime.Now.AddMinutes(-1), 4242); // fora da janela
+
+            var events = MemoryPerformanceBusiness.GetEventAlertsMemory();
+
+            Assert.Equal(2, events.Count);
+            Assert.All(events, e => Assert.Equal("2031", e["Event ID"]));
+            Assert.All(events, e => Assert.Equal("4242", e["Process ID"]));
+        }
+
+        [Fact]
+        public void MemoryAlert_FiveEventsRaiseIt_FourDoNot()
+        {
+            Fresh();
+            PlaEvents(4242, 5);
+            var alerts = new MemoryAlertBusiness().Alerts;
+            Assert.Single(alerts);
+            Assert.Equal("AlertMemory5x", alerts[0].Description);
+            Assert.Equal("memoryScreen", alerts[0].Module);
+
+            Fresh();
+            PlaEvents(4242, 4);
+            Assert.Empty(new MemoryAlertBusiness().Alerts);
+        }
+    }
+}

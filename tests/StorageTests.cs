@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Business;
+using Entity;
+using Xunit;
+
+namespace LORRILIA.Tests
+{
+    public class StorageTests
+    {
+        const string Wmi = @"<wmi><namespace name='root\cimv2'>
+  <instance class='Win32_LogicalDisk'><p name='DeviceID'>C:</p><p name='DriveType' type='uint32'>3</p><p name='Size' type='uint64'>1000</p><p name='FreeSpace' type='uint64'>400</p></instance>
+  <instance class='Win32_LogicalDisk'><p name='DeviceID'>D:</p><p name='DriveType' type='uint32'>3</p><p name='Size' type='uint64'>2000</p><p name='FreeSpace' type='uint64'>1500</p></instance>
+  <instance class='Win32_LogicalDisk'><p name='DeviceID'>E:</p><p name='DriveType' type='uint32'>2</p><p name='Size' type='uint64'>9000</p><p name='FreeSpace' type='uint64'>8000</p></instance>
+  <instance class='Win32_DiskDrive'><p name='Index' type='uint32'>0</p><p name='Caption'>SAMSUNG SSD</p><p name='DeviceID'>\\.\PHYSICALDRIVE0</p></instance>
+  <instance class='Win32_DiskDrive'><p name='Index' type='uint32'>1</p><p name='Caption'>USB Disk</p><p name='DeviceID'>\\.\PHYSICALDRIVE1</p></instance>
+  <instance class='Win32_DiskPartition'><p name='DeviceID'>Disk #0, Partition #1</p><p name='DiskIndex' type='uint32'>0</p><p name='Size' type='uint64'>1000</p></instance>
+  <instance class='Win32_LogicalDiskToPartition'><p name='Antecedent'>\\PC\root\cimv2:Win32_DiskPartition.DeviceID=""Disk #0, Partition #1""</p><p name='Dependent'>\\PC\root\cimv2:Win32_LogicalDisk.DeviceID=""C:""</p></instance>
+</namespace></wmi>";
+
+        [Fact]
+        public void HardDriveCallsReadDisksPartitionsAndVolumes()
+        {
+            File.WriteAllText(Path.Combine(Host.Fresh(), "wmi.xml"), Wmi);
+
+            // Só os discos locais (DriveType 3) contam
+            var used = Assert.Single(HardDriveBusiness.GetTotalUsedSpace());
+            Assert.Equal(new[] { "3000", "1100" }, new[] { used["TotalSpace"], used["TotalUsedSpace"] });
+            var diag = new List<DiskDiag> { new DiskDiag { Index = "0", Uid = "nvme0-S4EUNX0M" } };
+            var disks = HardDriveBusiness.GetDiskDrives(diag);
+            Assert.Equal(new[] { "nvme0-S4EUNX0M", "" }, disks.Select(d => d["UID"]));
+            Assert.Equal("Disk #0, Partition #1", Assert.Single(HardDriveBusiness.GetDiskPartitions())["DeviceID"]);
+            var link = Assert.Single(HardDriveBusiness.GetLogicalDiskToPartitions());
+            Assert.Equal(new[] { "Disk #0, Partition #1", "C:" }, new[] { link["Partition"], link["LogicalDisk"] });
+            Assert.Equal("C:", HardDriveBusiness.GetDeviceID(@"C:\", @"\\?\Volume{3f2a}\"));
+            Assert.Equal(@"\\?\Volume{a81c}\", HardDriveBusiness.GetDeviceID(@"\\?\Volume{a81c}\", @"\\?\Volume{a81c}\"));
+            Assert.Equal(3, HardDriveBusiness.GetLogicalDisks().Count);
+            Assert.Equal("D:", Assert.Single(HardDriveBusiness.GetLogicalMoreFreeSpace())["DeviceID"]);
+
+            // Sem a classe no WMI: o ERRO do próprio código
+            File.WriteAllText(Path.Combine(Host.Fresh(), "wmi.xml"), "<wmi/>");
+            Assert.Contains("ERRO", Assert.Single(HardDriveBusiness.GetTotalUsedSpace()).Keys);
+        }
+
+        [Fact]
+        public void DiagDataListsTheDisksOfTheDiagnostics()
+        {
+            DiagTests.InstallLorrilia("module Storage\r\ndevice nvme0|SSD\r\ndisk 0|nvme0-S4EUNX0M\r\ndisk 1|usb0-2004\r\n");
+
+            var rows = Business.DiagDataBusiness.DiagData("-L -D");
+            Assert.Equal(new[] { "0:nvme0-S4EUNX0M", "1:usb0-2004" }, rows.Select(r => r["Index"] + ":" + r["UID"]));
+        }
+    }
+}
