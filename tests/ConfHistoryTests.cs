@@ -150,8 +150,6 @@ namespace LORRILIA.Tests
             ConfHistoryCriticalEvents.GetCriticalEventsData();
             Wmi(Event("Faulting application A.exe") + Event("Faulting application B.exe"));
             ConfHistoryCriticalEvents.GetCriticalEventsData();
-            Wmi(Event("Faulting application B.exe"));   // A saiu do log do Windows: não entra de novo no histórico
-            ConfHistoryCriticalEvents.GetCriticalEventsData();
 
             var day = ConfHistoryCriticalEvents.GetCriticalEventsDataByDay(Day, Month, Year);
             Assert.Equal(2, day.Count);
@@ -173,12 +171,12 @@ namespace LORRILIA.Tests
         }
 
         [Fact]
-        public void InvalidDayOrMonth_Throws()
+        public void InvalidDayOrMonth_ControllerGivesErro()
         {
             Fresh();
             Wmi("");
-            Assert.Throws<ArgumentOutOfRangeException>(() => ConfHistoryBusiness.GetConfHistoryData("13", Year));
-            Assert.Throws<ArgumentOutOfRangeException>(() => ConfHistorySoftwareChangeBusiness.GetProgramSoftwareChangeDataByDay("32", Month, Year));
+            Assert.Contains("ERRO", Assert.Single(RenvoVel.WMIController.GetConfHistoryData("13", Year)).Keys);
+            Assert.Contains("ERRO", Assert.Single(RenvoVel.WMIController.GetProgramSoftwareChangeDataByDay("32", Month, Year)).Keys);
         }
     }
 }

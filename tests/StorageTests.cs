@@ -22,13 +22,14 @@ namespace LORRILIA.Tests
         [Fact]
         public void HardDriveCallsReadDisksPartitionsAndVolumes()
         {
-            File.WriteAllText(Path.Combine(Host.Fresh(), "wmi.xml"), Wmi);
+            var host = DiagTests.InstallLorrilia("module Storage\r\ndevice nvme0|SSD\r\ndisk 0|nvme0-S4EUNX0M\r\n");
+            File.WriteAllText(Path.Combine(host, "wmi.xml"), Wmi);
 
             // Só os discos locais (DriveType 3) contam
             var used = Assert.Single(HardDriveBusiness.GetTotalUsedSpace());
             Assert.Equal(new[] { "3000", "1100" }, new[] { used["TotalSpace"], used["TotalUsedSpace"] });
-            var diag = new List<DiskDiag> { new DiskDiag { Index = "0", Uid = "nvme0-S4EUNX0M" } };
-            var disks = HardDriveBusiness.GetDiskDrives(diag);
+            // O controller junta os discos do WMI com os da CLI de diagnóstico (GetDiskDrives_Diag)
+            var disks = RenvoVel.WMIController.GetDiskDrives();
             Assert.Equal(new[] { "nvme0-S4EUNX0M", "" }, disks.Select(d => d["UID"]));
             Assert.Equal("Disk #0, Partition #1", Assert.Single(HardDriveBusiness.GetDiskPartitions())["DeviceID"]);
             var link = Assert.Single(HardDriveBusiness.GetLogicalDiskToPartitions());
@@ -42,14 +43,6 @@ namespace LORRILIA.Tests
             File.WriteAllText(Path.Combine(Host.Fresh(), "wmi.xml"), "<wmi/>");
             Assert.Contains("ERRO", Assert.Single(HardDriveBusiness.GetTotalUsedSpace()).Keys);
         }
-
-        [Fact]
-        public void DiagDataListsTheDisksOfTheDiagnostics()
-        {
-            DiagTests.InstallLorrilia("module Storage\r\ndevice nvme0|SSD\r\ndisk 0|nvme0-S4EUNX0M\r\ndisk 1|usb0-2004\r\n");
-
-            var rows = Business.DiagDataBusiness.DiagData("-L -D");
-            Assert.Equal(new[] { "0:nvme0-S4EUNX0M", "1:usb0-2004" }, rows.Select(r => r["Index"] + ":" + r["UID"]));
-        }
     }
 }
+

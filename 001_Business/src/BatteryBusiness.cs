@@ -73,7 +73,13 @@ namespace Business
             foreach (Dictionary<string, string> battery in batteries)
             {
                 if (!battery.ContainsKey("ERRO"))
+                {
+                    // "DIV" continua sendo a última chave do registro.
+                    bool div = battery.Remove("DIV");
                     battery["PathSoftware"] = path;
+                    if (div)
+                        battery["DIV"] = "DIV";
+                }
             }
         }
 

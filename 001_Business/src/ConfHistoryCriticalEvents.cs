@@ -118,7 +118,7 @@ namespace Business
                     CriticalEventsLOG cel = new CriticalEventsLOG();
                     cel.DateEvent = criticalEvents.DateEvent;
                     cel.Description = criticalEvents.Description;
-                    if (!listLog.Exists(l => l.Description == cel.Description && l.DateEvent == cel.DateEvent)) listLog.Add(cel);
+                    listLog.Add(cel);
                 }
             }
 

@@ -78,7 +78,7 @@ namespace RenvoVel
 
                 else
                 {
-                    string cmdOut = RunCmd2();
+                    string cmdOut = Util.RunCmd32("WMI WMIPerformance ", "GetAlertsBattery32");
 
                     char[] splitValue = { '\n', '\r' };
 

@@ -57,7 +57,7 @@ namespace Business.SystemInfo
 
             try
             {
-                string retorno = RunCmd32("GetBatteryData32");
+                string retorno = Util.RunCmd32("WMI WMIController ", "GetBatteryData32");
                 char[] splitter = { '\n', '\r' };
                 char[] cfSplitter = { ':' };
                 string[] lines = retorno.Split(splitter);
