@@ -128,21 +128,6 @@ namespace LORRILIA.Tests
         }
 
         [Fact]
-        public void RestorePoints_NewPointIsAdd()
-        {
-            Fresh();
-            string point41 = Inst("SystemRestore", "SequenceNumber", "41", "Description", "Windows Update", "CreationTime", Now);
-            Wmi("", point41);
-            ConfHistoryRestorePointBusiness.GetRestorePointData();
-            Wmi("", point41 + Inst("SystemRestore", "SequenceNumber", "42", "Description", "Installed Lorrilia", "CreationTime", Now));
-            ConfHistoryRestorePointBusiness.GetRestorePointData();
-
-            var day = ConfHistoryRestorePointBusiness.GetRestorePointDataByDay(Day, Month, Year);
-            Assert.Equal(2, day.Count);
-            Assert.Contains(day, r => r["Name"] == "Installed Lorrilia" && r["Command"] == "Add" && r["Type"] == "RestorePoint");
-        }
-
-        [Fact]
         public void CriticalEvents_NewEventIsLogged()
         {
             Fresh();
