@@ -193,11 +193,6 @@ namespace Business
         public string Version { get; set; }
         public string Publisher { get; set; }
         public DateTime Date { get; set; }
-
-        public override string ToString()
-        {
-            return this.Name;
-        }
     }
 
     [Serializable()]
@@ -207,10 +202,5 @@ namespace Business
         public string Version { get; set; }
         public string Command { get; set; }
         public DateTime Date { get; set; }
-
-        public override string ToString()
-        {
-            return this.Name + " - " + this.Command;
-        }
     }
 }

@@ -181,6 +181,7 @@ namespace Business
             cliProcess.StartInfo.RedirectStandardOutput = true;
             cliProcess.StartInfo.RedirectStandardInput = true;
             cliProcess.StartInfo.RedirectStandardError = true;
+            cliProcess.EnableRaisingEvents = true;
             cliProcess.OutputDataReceived += new DataReceivedEventHandler(cliProcess_OutputDataReceived);
             cliProcess.Start();
             cliProcess.BeginOutputReadLine();
