@@ -1,24 +1,24 @@
 using System;
-using Business.Alert;
 using Microsoft.Win32;
+using RenvoVel;
 using TaskSchdlr;
 using Xunit;
 using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J14: os alertas de AlertController.GetAlert (new X().Alerts), cada um com o problema no PC de teste e sem ele.
+    // J14: os alertas de AlertController.GetAlert, cada um com o problema no PC de teste e sem ele.
     public class AlertTests
     {
         const string Evritra = @"SOFTWARE\Evritra\", Wow = @"SOFTWARE\WoW6432Node\Evritra\";
 
         // Um alerta, da categoria e tela dadas, com o problema; nenhum depois de fix() o resolver.
-        static void Alert<T>(string category, string module, Action fix) where T : AlertBusiness, new()
+        static void Alert(string category, string module, Action fix)
         {
-            var a = Assert.Single(new T().Alerts);
-            Assert.Equal(new[] { category, module }, new[] { a.Category, a.Module });
+            var a = Assert.Single(AlertController.GetAlert(category));
+            Assert.Equal(new[] { category, module }, new[] { a["Category"], a["Module"] });
             fix();
-            Assert.Empty(new T().Alerts);
+            Assert.Empty(AlertController.GetAlert(category));
         }
 
         // Valor na chave de HKLM; value null apaga a chave.
@@ -38,7 +38,7 @@ namespace LORRILIA.Tests
             Reg(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\ScheduleParams", null, null);
             Reg(Wow + "RnR", null, null);
             Reg(Evritra + "RnR", null, null);
-            Alert<BackupAlertBusiness>("BackupPerformance", "backupScreen",
+            Alert("BackupPerformance", "backupScreen",
                 () => Reg(@"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsBackup\ScheduleParams", "Frequency", 1));
         }
 
@@ -46,7 +46,7 @@ namespace LORRILIA.Tests
         public void Battery()
         {
             Fresh(Inst("Win32_Battery", "Name", "45N1011", "Status", "Degraded"));
-            Alert<BatteryAlertBusiness>("BatteryPerformance", "batteryScreen",
+            Alert("BatteryPerformance", "batteryScreen",
                 () => Fresh(Inst("Win32_Battery", "Name", "45N1011", "Status", "OK")));
         }
 
@@ -56,7 +56,7 @@ namespace LORRILIA.Tests
             const string Public = @"SYSTEM\CurrentControlSet\Services\SharedAccess\Parameters\FirewallPolicy\PublicProfile";
             Reg(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\NetworkList\Profiles", null, null); // sem redes: perfil público ativo
             Reg(Public, "EnableFirewall", 0);
-            Alert<FirewallAlertBusiness>("FirewallPerformance", "firewallScreen", () => Reg(Public, "EnableFirewall", 1));
+            Alert("FirewallPerformance", "firewallScreen", () => Reg(Public, "EnableFirewall", 1));
         }
 
         [Fact]
@@ -64,14 +64,14 @@ namespace LORRILIA.Tests
         {
             Func<string, string> disk = free => Inst("Win32_LogicalDisk", "DeviceID", "C:", "DriveType:uint32", "3", "FreeSpace:uint64", free, "Size:uint64", "1000");
             Fresh(disk("99"));
-            Alert<HardDriveAlertBusiness>("HDFreeSpace", "hardDriveScreen", () => Fresh(disk("100")));
+            Alert("HDFreeSpace", "hardDriveScreen", () => Fresh(disk("100")));
         }
 
         [Fact]
         public void HardwareScan()
         {
             Host.Fresh();
-            Alert<HardwareScanAlertBusiness>("DiagnosticPerformance", "hardwareCheckScreen",
+            Alert("DiagnosticPerformance", "hardwareCheckScreen",
                 () => Task.CreateHWSchedule(ScheduleFrequency.Weekly, "12/11/2026 07:00:00"));
         }
 
@@ -80,7 +80,7 @@ namespace LORRILIA.Tests
         {
             Reg(Wow + "RecoveryMedia", null, null);
             Reg(Evritra + "RecoveryMedia", null, null);
-            Alert<RecoveryMediaAlertBusiness>("RecoveryMediaPerformance", "recoveryMediaScreen",
+            Alert("RecoveryMediaPerformance", "recoveryMediaScreen",
                 () => Reg(Evritra + @"RecoveryMedia\Path", "", "/opt/evritra/Recovery Media"));
         }
 
@@ -90,7 +90,7 @@ namespace LORRILIA.Tests
             const string Auto = @"Software\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update";
             Host.Fresh();
             Reg(Auto, "AUOptions", 1);
-            Alert<SoftwareUpdateAlertBusiness>("SoftwareUpdatePerformance", "latestUpdatesScreen", () => Reg(Auto, "AUOptions", 4));
+            Alert("SoftwareUpdatePerformance", "latestUpdatesScreen", () => Reg(Auto, "AUOptions", 4));
         }
 
         [Fact]
@@ -99,7 +99,7 @@ namespace LORRILIA.Tests
             // AntiVirusProduct em root\SecurityCenter2: o texto fecha root\cimv2 e abre esse namespace no wmi.xml de Fresh.
             const string Center = "</namespace><namespace name=\"root\\SecurityCenter2\"><class name=\"AntiVirusProduct\"/>";
             Fresh(Center);
-            Alert<VirusProtectionAlertBusiness>("VirusProtectionPerformance", "virusScreen",
+            Alert("VirusProtectionPerformance", "virusScreen",
                 () => Fresh(Center + Inst("AntiVirusProduct", "displayName", "Windows Defender", "productState:uint32", "397568")));
         }
 
@@ -108,7 +108,7 @@ namespace LORRILIA.Tests
         {
             Fresh(Inst("Win32_BIOS", "SerialNumber", "ALR0001"));
             Reg(Evritra + @"Warranty\ALR0001", "EndDate", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"));
-            Alert<WarrantyAlertBusiness>("WarrantyPerformance", "warrantyScreen",
+            Alert("WarrantyPerformance", "warrantyScreen",
                 () => Reg(Evritra + @"Warranty\ALR0001", "EndDate", DateTime.Today.ToString("yyyy-MM-dd")));
         }
 
@@ -117,8 +117,14 @@ namespace LORRILIA.Tests
         {
             Reg(Wow + "Registration", null, null);
             Reg(Evritra + "Registration", "Registered", 0);
-            Alert<ProductRegistrationAlertBusiness>("ProductRegistrationPerformance", "productRegistrationScreen",
+            Alert("ProductRegistrationPerformance", "productRegistrationScreen",
                 () => Reg(Evritra + "Registration", "Registered", 1));
+        }
+
+        [Fact]
+        public void UnknownCategory_Erro()
+        {
+            Assert.StartsWith("Value cannot be null", Assert.Single(AlertController.GetAlert("NoSuchCategory"))["ERRO"]);
         }
     }
 }

@@ -2,8 +2,8 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using Business;
 using Microsoft.Win32;
+using RenvoVel;
 using Xunit;
 
 namespace LORRILIA.Tests
@@ -37,20 +37,20 @@ namespace LORRILIA.Tests
             BusinessHost.AddEvent("Microsoft-Windows-Backup", 4, success, 6044);
             BusinessHost.AddEvent("Microsoft-Windows-Backup", 5, success.AddDays(7), 6044);
 
-            var windows = BackupBusiness.GetWindowsBackupInformation();
+            var windows = WMIController.GetWindowsBackupInformation();
             Assert.Equal("True", windows["Configured"]);
             Assert.Equal(success.ToString("MM/dd/yyyy HH:mm:ss", new CultureInfo("en-US")), windows["LastBackup"]);
             Assert.Equal("Failed", windows["LastBackupResult"]);
 
-            var rnr = BackupBusiness.GetRnRInformation();
+            var rnr = Assert.Single(WMIController.GetRnRInformation());
             Assert.Equal(new[] { "True", "/opt/evritra/RnR", "4.52.0021" }, new[] { rnr["Installed"], rnr["Path"], rnr["Version"] });
-            Assert.Equal(new[] { "Windows Backup", "Rescue and Recovery" }, BackupBusiness.GetBackupData().Select(r => r["Name"]));
+            Assert.Equal(new[] { "Windows Backup", "Rescue and Recovery" }, WMIController.GetBackupData().Select(r => r["Name"]));
 
-            var media = RecoveryMediaBusiness.getRecoveryMediaPath();
+            var media = WMIController.GetRecoveryMediaPath();
             Assert.Equal(Path.Combine("/opt/evritra/Recovery Media", "RecoveryMedia.exe"), media[0]["Path"]);
 
             Registry.LocalMachine.DeleteSubKeyTree(Schedule, false);
-            Assert.Equal("False", BackupBusiness.GetWindowsBackupInformation()["Configured"]);
+            Assert.Equal("False", WMIController.GetWindowsBackupInformation()["Configured"]);
         }
 
         [Fact]
@@ -58,11 +58,10 @@ namespace LORRILIA.Tests
         {
             Host.Fresh();
             Install("OKR", null);
-            Assert.Equal("false", BackupBusiness.RunOKR()["Run"]);
+            Assert.Equal("false", Assert.Single(WMIController.RunOKR())["Run"]);
 
             Install("OKR", StubPrograms.Folder);
-            var run = BackupBusiness.RunOKR();
-            Assert.Equal("true", run["Run"]);
+            Assert.Equal("true", Assert.Single(WMIController.RunOKR())["Run"]);
             Assert.Contains("OneKeyRecovery.exe", StubPrograms.Launched("OneKeyRecovery.exe"));
         }
     }

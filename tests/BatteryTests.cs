@@ -2,12 +2,13 @@ using System;
 using System.Linq;
 using Business;
 using Microsoft.Win32;
+using RenvoVel;
 using Xunit;
 using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J4: dados e alertas das baterias, Power Manager instalado e o caminho do software.
+    // J4: dados das baterias (GetBatteryData32), Power Manager instalado e o caminho do software.
     public class BatteryTests
     {
         const string PwmUi = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\pwmui.exe";
@@ -21,10 +22,11 @@ namespace LORRILIA.Tests
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\WoW6432Node\Evritra\PWRMGRV", false);
         }
 
-        static void Batteries()
+        static void Batteries(string model = "ThinkPad T480")
         {
             string installed = DateTime.Today.AddMonths(-2).ToString("yyyyMMdd") + "000000.000000-000";
-            Fresh(Inst("Win32_Battery", "DeviceID", "123SANYO45N1001", "Name", "45N1001", "Status", "OK", "DesignCapacity:uint32", "57000",
+            Fresh(Inst("Win32_ComputerSystemProduct", "Version", model),
+                  Inst("Win32_Battery", "DeviceID", "123SANYO45N1001", "Name", "45N1001", "Status", "OK", "DesignCapacity:uint32", "57000",
                        "FullChargeCapacity:uint32", "45600", "EstimatedChargeRemaining:uint16", "80", "InstallDate:datetime", installed),
                   Inst("Win32_Battery", "DeviceID", "456LGC45N1011", "Name", "45N1011", "Status", "Degraded", "DesignCapacity:uint32", "23200",
                        "FullChargeCapacity:uint32", "9280", "EstimatedChargeRemaining:uint16", "15"));
@@ -34,7 +36,9 @@ namespace LORRILIA.Tests
         public void GetBatteryData_WithWarranty_IdeaWithout()
         {
             Batteries();
-            var data = BatteryBusiness.GetBatteryData();
+            using (var key = Registry.LocalMachine.CreateSubKey(PwmUi))
+                key.SetValue("", PmPath);
+            var data = WMIController.GetBatteryData32();
             Assert.Equal(2, data.Count);
             Assert.Equal("45N1001", data[0]["DeviceName"]);
             Assert.Equal("123SANYO45N1001", data[0]["BarCodingNumber"]);
@@ -45,20 +49,12 @@ namespace LORRILIA.Tests
             Assert.Equal("40", data[1]["Capacity"]);
             Assert.Equal("false", data[1]["ValidWarranty"]);
 
-            var idea = BatteryBusiness.GetBatteryDataIdea();
+            Batteries("IdeaPad S145");
+            var idea = WMIController.GetBatteryData32();
             Assert.Equal(2, idea.Count);
             Assert.Equal("", idea[0]["Warranty"]);
             Assert.Equal("Degraded", idea[1]["Condition"]);
-        }
-
-        [Fact]
-        public void GetAlertsBattery_OnlyBatteriesNotOk()
-        {
-            Batteries();
-            var alerts = BatteryBusiness.GetAlertsBattery();
-            Assert.Single(alerts);
-            Assert.Equal("45N1011", alerts[0]["DeviceName"]);
-            Assert.Equal("CRITICAL", alerts[0]["Type"]);
+            NoPowerManager();
         }
 
         [Fact]

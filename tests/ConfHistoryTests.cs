@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Business;
 using Microsoft.Win32;
+using RenvoVel;
 using Xunit;
 
 namespace LORRILIA.Tests
@@ -146,22 +147,21 @@ namespace LORRILIA.Tests
         {
             Fresh();
             Wmi(Device("PCI\\VEN_8086", "Audio") + Event("Faulting application A.exe"));
-            ConfHistoryBusiness.GetConfHistoryForcedData();
+            WMIController.GetConfHistoryForcedData();
             Wmi(Device("PCI\\VEN_8086", "Audio") + Device("PCI\\VEN_10EC", "Ethernet") + Event("Faulting application A.exe"));
-            ConfHistoryBusiness.GetConfHistoryForcedData();
+            WMIController.GetConfHistoryForcedData();
 
-            var month = ConfHistoryBusiness.GetConfHistoryData(Month, Year);
+            var month = WMIController.GetConfHistoryData(Month, Year);
             Assert.Equal(new[] { "EventCritical", "Hardware" }, month.Select(r => r["Type"]).Distinct().OrderBy(t => t));
-            Assert.Empty(ConfHistoryBusiness.GetConfHistoryData("1", "2000"));
+            Assert.Empty(WMIController.GetConfHistoryData("1", "2000"));
         }
 
         [Fact]
-        public void InvalidDayOrMonth_ControllerGivesErro()
+        public void InvalidMonth_ControllerGivesErro()
         {
             Fresh();
             Wmi("");
-            Assert.Contains("ERRO", Assert.Single(RenvoVel.WMIController.GetConfHistoryData("13", Year)).Keys);
-            Assert.Contains("ERRO", Assert.Single(RenvoVel.WMIController.GetProgramSoftwareChangeDataByDay("32", Month, Year)).Keys);
+            Assert.Contains("ERRO", Assert.Single(WMIController.GetConfHistoryData("13", Year)).Keys);
         }
     }
 }

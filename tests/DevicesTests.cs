@@ -1,7 +1,7 @@
 using System.Linq;
 using Business;
-using Business.Alert;
 using Microsoft.Win32;
+using RenvoVel;
 using Xunit;
 using static LORRILIA.Tests.BusinessHost;
 
@@ -35,14 +35,14 @@ namespace LORRILIA.Tests
         public void GetDeviceManager_OnlyDevicesWithProblem_AndItsAlert()
         {
             Fresh(Device("Integrated Camera", "Error", "28"), Device("Keyboard", "OK", "0"));
-            var devices = ManagerDeviceBusiness.GetDeviceManager();
+            var devices = WMIController.GetDeviceManager();
             Assert.Equal("Integrated Camera", Assert.Single(devices)["Name"]);
             Assert.Equal("28", devices[0]["ErrorCode"]);
-            Assert.Equal("DeviceManager", Assert.Single(new DeviceManagerAlertBusiness().Alerts).Id);
+            Assert.Equal("DeviceManager", Assert.Single(AlertController.GetAlert("DeviceManager"))["Id"]);
 
             Fresh(Device("Keyboard", "OK", "0"));
-            Assert.Empty(ManagerDeviceBusiness.GetDeviceManager());
-            Assert.Empty(new DeviceManagerAlertBusiness().Alerts);
+            Assert.Empty(WMIController.GetDeviceManager());
+            Assert.Empty(AlertController.GetAlert("DeviceManager"));
         }
 
         [Fact]
@@ -94,13 +94,13 @@ namespace LORRILIA.Tests
         public void GetAlertFingerPrint_NotSupported_NotInstalled_Disabled()
         {
             Fresh();
-            Assert.Equal("FPNotSupported", Assert.Single(FingerPrintBusiness.GetAlertFingerPrint())["Name"]);
+            Assert.Equal("FPNotSupported", Assert.Single(WMIPerformance.GetAlertFingerPrint())["Name"]);
 
             Fresh(Device(Sensor, "OK", "0"));
-            Assert.Equal("FPNotInstaled", Assert.Single(FingerPrintBusiness.GetAlertFingerPrint())["Name"]);
+            Assert.Equal("FPNotInstaled", Assert.Single(WMIPerformance.GetAlertFingerPrint())["Name"]);
 
             Fresh(Device(Sensor, "Error", "22"), Driver("BIOMETRIC"));
-            var alert = Assert.Single(FingerPrintBusiness.GetAlertFingerPrint());
+            var alert = Assert.Single(WMIPerformance.GetAlertFingerPrint());
             Assert.Equal("FPDisabled", alert["Name"]);
             Assert.Equal(Sensor, alert["DeviceName"]);
         }

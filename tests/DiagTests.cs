@@ -3,8 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Business;
 using Microsoft.Win32;
+using RenvoVel;
 using Xunit;
 
 namespace LORRILIA.Tests
@@ -40,18 +40,19 @@ namespace LORRILIA.Tests
         public void ModulesDevicesAndTestsComeFromTheCli()
         {
             InstallLorrilia(Data);
-            var diag = new DiagBusiness();
 
             // Optical não tem dispositivos: fica de fora
-            Assert.Equal(new[] { "Storage", "Cpu" }, diag.GetModules().Select(m => m.Token));
-            var device = Assert.Single(diag.GetDevices("Storage"));
-            Assert.Equal("nvme0", device.Id);
-            Assert.Equal("SAMSUNG MZVLB256", device.DisplayName);
-            var test = Assert.Single(diag.GetTests("Cpu"));
-            Assert.Equal(new[] { "CPU Quick Test", "cpu_quick", "Cpu" }, new[] { test.Name, test.Id, test.Token });
-            Assert.Equal(new[] { "storage_smart", "cpu_quick" }, diag.GetAllTests().Select(t => t.Id));
+            var modules = DiagController.GetModules();
+            Assert.Equal(new[] { "Storage", "Cpu" }, modules.Select(m => m["Token"]));
+            Assert.Equal(new[] { "Token", "DIV" }, modules[0].Keys);
+            var device = Assert.Single(DiagController.GetDevices("Storage"));
+            Assert.Equal("nvme0", device["Id"]);
+            Assert.Equal("SAMSUNG MZVLB256", device["DisplayName"]);
+            var test = Assert.Single(DiagController.GetTests("Cpu"));
+            Assert.Equal(new[] { "CPU Quick Test", "cpu_quick", "Cpu" }, new[] { test["Name"], test["Id"], test["Token"] });
+            Assert.Equal(new[] { "storage_smart", "cpu_quick" }, DiagController.GetAllTests().Select(t => t["Id"]));
             // GetAllDevices só junta os módulos que vêm depois de "Memory" na ordem alfabética
-            Assert.Equal("nvme0", Assert.Single(diag.GetAllDevices()).Id);
+            Assert.Equal("nvme0", Assert.Single(DiagController.GetAllDevices())["Id"]);
         }
 
         [Fact]
@@ -64,24 +65,28 @@ namespace LORRILIA.Tests
             {
                 var output = new StringWriter();
                 Console.SetOut(output);
-                new DiagBusiness().RunDiag("-MStorage");
+                DiagController.RunDiag("-MStorage");
                 Assert.Contains("RESULT:::" + marker + ":::PASSED", output.ToString());
                 Assert.Contains("FINISHED", output.ToString());
                 var proxy = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "LORRILIA", "log", "output.log");
                 Assert.Contains("RESULT:::" + marker + ":::PASSED", File.ReadAllText(proxy));
 
-                // Uma execução lenta, cancelada pelo StopDiag ("a" na entrada do cli)
+                // Uma execução lenta, cancelada pelo TryStopDiag ("a" na entrada do cli); ao fim do cli, RETURN
                 File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("STUB_HOST_DIR"), "ldiag.txt"),
                     "delay 1000\r\nmodule Storage\r\ndevice nvme0|SSD\r\ntest Full|storage_full\r\n");
                 output = new StringWriter();
                 Console.SetOut(output);
-                var run = Task.Run(() => new DiagBusiness().RunDiag("-MStorage"));
+                var run = Task.Run(() => DiagController.RunDiag("-MStorage"));
                 for (int i = 0; i < 100 && !output.ToString().Contains("PROGRESS"); i++)
                     Thread.Sleep(100);
-                new DiagBusiness().StopDiag();
+                DiagController.TryStopDiag();
                 Assert.True(run.Wait(10000));
                 Assert.Contains("CANCELED", output.ToString());
                 Assert.DoesNotContain("FINISHED", output.ToString());
+                var log = "";
+                for (int i = 0; i < 50 && (log = File.ReadAllText(proxy)).LastIndexOf("RETURN") < log.LastIndexOf("CANCELED"); i++)
+                    Thread.Sleep(100);
+                Assert.InRange(log.LastIndexOf("CANCELED"), 0, log.LastIndexOf("RETURN"));
             }
             finally
             {
@@ -100,10 +105,10 @@ namespace LORRILIA.Tests
 
             // Já rodando um diagnóstico: nada a fazer
             File.WriteAllText(wmi, string.Format(running, "-diag HWScan"));
-            new DiagBusiness().RunHardwareScan();
+            DiagController.RunHardwareScan();
             // Aberto pelo usuário (-l <cultura>): pede o scan
             File.WriteAllText(wmi, string.Format(running, "-l en-US"));
-            new DiagBusiness().RunHardwareScan();
+            DiagController.RunHardwareScan();
 
             for (int i = 0; i < 50 && !File.Exists(log); i++)
                 Thread.Sleep(100);

@@ -2,8 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Business;
 using Evritra.TELREVEX.CustomerFeedback.Manager;
+using RenvoVel;
 using Xunit;
 
 namespace LORRILIA.Tests
@@ -19,7 +19,7 @@ namespace LORRILIA.Tests
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + Path.Combine(dir, "eventlog"));
             CustomerFeedbackManager.Install();
 
-            var result = ClickData.SaveClickData("event7", "memoryScreen", "optimize");
+            var result = WMIController.SaveClickData("event7", "memoryScreen", "optimize");
 
             Assert.False(result[0].ContainsKey("ERRO"));
             using (var log = new EventLog("Evritra-Customer Feedback"))

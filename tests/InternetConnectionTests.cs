@@ -1,4 +1,4 @@
-using Business;
+using RenvoVel;
 using Xunit;
 using static LORRILIA.Tests.BusinessHost;
 
@@ -21,15 +21,15 @@ namespace LORRILIA.Tests
                   "<p name=\"IPAddress\" type=\"string[]\"><v>10.1.2.3</v><v>fe80::1</v></p><p name=\"DefaultIPGateway\" type=\"string[]\"><v>10.1.2.1</v></p>" +
                   "<p name=\"DNSServerSearchOrder\" type=\"string[]\"><v>10.1.2.1</v></p></instance>");
 
-            var adapters = InternetConnectionBusiness.GetDataInternetConnection();
+            var adapters = WMIController.GetDataInternetConnection();
             Assert.Single(adapters);
             Assert.Equal(new[] { "Wi-Fi", "10.1.2.3,fe80::1", "10.1.2.1", "True" },
                 new[] { adapters[0]["NetConnectionID"], adapters[0]["IPAddress"], adapters[0]["DefaultIPGateway"], adapters[0]["DHCPEnabled"] });
-            Assert.Equal("True", InternetConnectionBusiness.IsConnectedToInternet()[0]["IsConnected"]);
+            Assert.Equal("True", WMIController.IsConnectedToInternet()[0]["IsConnected"]);
 
             // conectado só à rede local: sem gateway padrão
             Fresh(Adapter(2, "Wi-Fi", "2"), Inst("Win32_NetworkAdapterConfiguration", "Index:uint32", "2", "DHCPEnabled:boolean", "true"));
-            Assert.Equal("False", InternetConnectionBusiness.IsConnectedToInternet()[0]["IsConnected"]);
+            Assert.Equal("False", WMIController.IsConnectedToInternet()[0]["IsConnected"]);
         }
     }
 }

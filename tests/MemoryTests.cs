@@ -1,8 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
+using System.Diagnostics;
 using Business;
-using Business.Alert;
+using RenvoVel;
 using Xunit;
 using static LORRILIA.Tests.BusinessHost;
 
@@ -11,7 +10,7 @@ namespace LORRILIA.Tests
     // J1 (memória), J2 (InitValues, GetMaxMemory) e J11 (eventos e alerta de memória).
     public class MemoryTests
     {
-        const string Pla = "Microsoft-Windows-Diagnosis-Pla/Operational";
+        const string Pla = "Microsoft-Windows-Diagnosis-PLA/Operational";   // o nome que o PLA dá ao canal
 
         static string Product(string version) { return Inst("Win32_ComputerSystemProduct", "Vendor", "LENOVO", "Name", "20L5CTO1WW", "Version", version); }
 
@@ -19,23 +18,23 @@ namespace LORRILIA.Tests
         public void InitValues_MachineTypeFromWmi()
         {
             Fresh(Product("ThinkPad Edge E420"));
-            var values = InitialValuesBusiness.InitValues();
+            var values = WMIController.InitValues();
             Assert.Equal("ThinkPadEdge", values[0]["MachineTypeExtension"]);
             Assert.Equal("20L5CTO1WW", values[0]["MachineType"]);
 
             Fresh(Product("IdeaPad Y570"));
-            Assert.Equal("IdeaPad", InitialValuesBusiness.InitValues()[0]["MachineTypeExtension"]);
+            Assert.Equal("IdeaPad", WMIController.InitValues()[0]["MachineTypeExtension"]);
         }
 
         [Fact]
         public void GetMaxMemory_FromMemoryArray_ErroWhenClassUnknown()
         {
             Fresh(Inst("Win32_PhysicalMemoryArray", "MaxCapacity:uint32", "16777216"));
-            Assert.Equal("17179869184", MemoryPerformanceBusiness.GetMaxMemory()[0]["MaxCapacity"]);
+            Assert.Equal("17179869184", WMIController.GetMaxMemory()[0]["MaxCapacity"]);
 
             // Um PC cujo WMI não conhece Win32_PhysicalMemoryArray: o catch do código devolve ERRO.
             Wmi("Win32_PhysicalMemory");
-            var result = MemoryPerformanceBusiness.GetMaxMemory();
+            var result = WMIController.GetMaxMemory();
             Assert.StartsWith("Invalid class", result[0]["ERRO"]);
         }
 
@@ -47,7 +46,7 @@ namespace LORRILIA.Tests
                   Inst("Win32_PhysicalMemory", "Capacity:uint64", "4294967296", "FormFactor:uint16", "12", "MemoryType:uint16", "21", "DeviceLocator", "ChannelB-DIMM0", "Manufacturer", "Samsung"),
                   Inst("Win32_PageFileUsage", "Caption", @"C:\pagefile.sys", "AllocatedBaseSize:uint32", "2048", "PeakUsage:uint32", "512"));
 
-            var memory = Business.SystemInfo.Memory.GetMemory();
+            var memory = WMIController.GetSystemInfoMemory();
 
             Assert.Equal(2, memory.Count);
             Assert.Equal("4096 MB SODIMM - DDR 2", memory[0]["Name"]);
@@ -79,18 +78,24 @@ namespace LORRILIA.Tests
         }
 
         [Fact]
-        public void GetEventAlertsMemory_OnlyThresholdEventsOfTheAlertInWindow()
+        public void CreateAlertMemory_GetMemoryDataListsThresholdEventsOfTheAlertInWindow()
         {
             Fresh();
-            PlaEvents(4242, 2);
-            AddEvent(Pla, 2031, InsideWindow(), 999);              // outro processo
-            AddEvent(Pla, 2031, DateTime.Now.AddMinutes(-1), 4242); // fora da janela
+            var created = Assert.Single(WMIController.CreateAlertMemory());
+            Assert.Equal(new[] { "true", "true", "true" }, new[] { created["Create"], created["Run"], created["ReturnValue"] });
+            // O alerta roda neste processo (o evento 1003 do PLA); os eventos de limite 2031 vêm do Windows.
+            int pid = Process.GetCurrentProcess().Id;
+            var t = InsideWindow();
+            AddEvent(Pla, 2031, t, pid);
+            AddEvent(Pla, 2031, t.AddMinutes(1), pid);
+            AddEvent(Pla, 2031, t, 999);                           // outro processo
+            AddEvent(Pla, 2031, DateTime.Now.AddMinutes(-1), pid); // fora da janela
 
-            var events = MemoryPerformanceBusiness.GetEventAlertsMemory();
+            var events = WMIController.GetMemoryData();
 
             Assert.Equal(2, events.Count);
             Assert.All(events, e => Assert.Equal("2031", e["Event ID"]));
-            Assert.All(events, e => Assert.Equal("4242", e["Process ID"]));
+            Assert.All(events, e => Assert.Equal(pid.ToString(), e["Process ID"]));
         }
 
         [Fact]
@@ -98,14 +103,13 @@ namespace LORRILIA.Tests
         {
             Fresh();
             PlaEvents(4242, 5);
-            var alerts = new MemoryAlertBusiness().Alerts;
-            Assert.Single(alerts);
-            Assert.Equal("AlertMemory5x", alerts[0].Description);
-            Assert.Equal("memoryScreen", alerts[0].Module);
+            var alert = Assert.Single(AlertController.GetAlert("MemoryPerformance"));
+            Assert.Equal("AlertMemory5x", alert["Description"]);
+            Assert.Equal("memoryScreen", alert["Module"]);
 
             Fresh();
             PlaEvents(4242, 4);
-            Assert.Empty(new MemoryAlertBusiness().Alerts);
+            Assert.Empty(AlertController.GetAlert("MemoryPerformance"));
         }
     }
 }

@@ -2,13 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Business;
+using RenvoVel;
 using Xunit;
 using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J7: antivírus (Central de Segurança) e senhas das contas locais, pelas chamadas Business de WMIController.
+    // J7: antivírus (Central de Segurança) e senhas das contas locais, por WMIController e WMIMethodsController.
     public class SecurityTests
     {
         // wmi.xml com as instâncias de root\cimv2 e de root\SecurityCenter2 (AntiVirusProduct declarada, talvez vazia).
@@ -16,7 +16,7 @@ namespace LORRILIA.Tests
         {
             Host.Fresh();
             File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("STUB_HOST_DIR"), "wmi.xml"),
-                "<wmi><namespace name=\"root\\cimv2\"><class name=\"Win32_UserAccount\"/>" + cimv2 + "</namespace>" +
+                "<wmi><namespace name=\"root\\cimv2\"><class name=\"Win32_UserAccount\"/><class name=\"Win32_Process\"/>" + cimv2 + "</namespace>" +
                 "<namespace name=\"root\\SecurityCenter2\"><class name=\"AntiVirusProduct\"/>" + securityCenter + "</namespace></wmi>");
         }
 
@@ -30,23 +30,28 @@ namespace LORRILIA.Tests
                 Inst("AntiVirusProduct", "displayName", "Windows Defender", "pathToSignedProductExe", "windowsdefender://", "productState:uint32", "397568") +
                 Inst("AntiVirusProduct", "displayName", "Old AV", "pathToSignedProductExe", @"C:\OldAV\av.exe", "productState:uint32", "393232"));
 
-            var av = AntiVirusBusiness.GetAntivirusesData();
+            var av = WMIController.GetAntivirusesData();
             Assert.Equal(2, av.Count);
             Assert.Equal(new[] { "Windows Defender", "True", "True", "True" }, new[] { av[0]["Name"], av[0]["Installed"], av[0]["Enabled"], av[0]["UpToDate"] });
             Assert.Equal(new[] { "Old AV", "True", "False", "False" }, new[] { av[1]["Name"], av[1]["Installed"], av[1]["Enabled"], av[1]["UpToDate"] });
 
-            var users = SecurityBusiness.GetPasswordData();
+            var users = WMIController.GetPasswordData();
             Assert.Equal(new[] { "maria", "Guest" }, users.Select(u => u["Name"]));
             Assert.Equal(new[] { "True", "False" }, users.Select(u => u["HasPassword"]));
             Assert.Equal("True", users[1]["Disabled"]);
             Assert.All(users, u => Assert.Equal("DIV", u["DIV"]));
+
+            // As senhas se trocam no netplwiz, aberto pelo Win32_Process.Create
+            UseStubPrograms();
+            Assert.Equal("true", Assert.Single(WMIMethodsController.UserAccountPassword())["Run"]);
+            Assert.Contains("netplwiz.exe", StubPrograms.Launched("netplwiz.exe"));
         }
 
         [Fact]
         public void NoAntivirusProduct()
         {
             Wmi("", "");
-            var av = AntiVirusBusiness.GetAntivirusesData();
+            var av = WMIController.GetAntivirusesData();
             Assert.Single(av);
             Assert.Equal("False", av[0]["Installed"]);
             Assert.Equal("False", av[0]["Enabled"]);

@@ -11,7 +11,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // P1–P3 e os jobs que passam pelo LorriliaService32 ou têm lógica própria no controller.
+    // P1–P3, os jobs que passam pelo LorriliaService32 (J1, J4) e o FocusWindow (J16).
     public class ServiceTests
     {
         // bin/ da raiz: os programas (LORRILIAService.exe, LorriliaService32.exe...) e os stand-ins de stubs/bin.
@@ -51,10 +51,6 @@ namespace LORRILIA.Tests
         }
 
         const string PwmUi = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\pwmui.exe";
-        static string ThinkPad(string model = "ThinkPad T480")
-        {
-            return Inst("Win32_ComputerSystemProduct", "Vendor", "LENOVO", "Name", "20L5", "Version", model);
-        }
 
         [Fact]
         public void P1_ServicePrintsHexRowsErrorsAndTasks()
@@ -83,7 +79,7 @@ namespace LORRILIA.Tests
         [Fact]
         public void Service32Jobs_BatteryInputDevicesAndAlerts()
         {
-            Fresh(ThinkPad(),
+            Fresh(Inst("Win32_ComputerSystemProduct", "Vendor", "LENOVO", "Name", "20L5", "Version", "ThinkPad T480"),
                 Inst("Win32_Battery", "DeviceID", "6245SMP01AV445", "Name", "01AV445", "Status", "OK"),
                 Inst("Win32_Battery", "DeviceID", "2116SMP01AV452", "Name", "01AV452", "Status", "Degraded"),
                 Inst("Win32_PnPEntity", "Caption", "Standard PS/2 Keyboard", "PNPClass", "Keyboard", "DeviceID", @"ACPI\LEN0071\4&2A5F"));
@@ -105,35 +101,6 @@ namespace LORRILIA.Tests
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Evritra\PWRMGRV", false);
             var none = Assert.Single(WMIController.GetBatteryData32());
             Assert.Equal(new[] { "false", "-1" }, new[] { none["BatterySoftwareInstaled"], none["ID"] });
-        }
-
-        [Fact]
-        public void ControllerLogic()
-        {
-            var dir = Fresh(ThinkPad("IdeaPad S145"),
-                Inst("Win32_Volume", "DeviceID", @"\\?\Volume{a1}\", "Caption", @"\\?\Volume{a1}\", "SystemVolume:boolean", "true"),
-                Inst("Win32_Volume", "DeviceID", @"\\?\Volume{c1}\", "Caption", @"C:\", "SystemVolume:boolean", "false")
-                    .Replace("</instance>", "<method name='DefragAnalysis'><p name='DefragRecommended' type='boolean'>false</p></method></instance>"),
-                Inst("Win32_Volume", "DeviceID", @"\\?\Volume{e1}\", "Caption", @"E:\", "SystemVolume:boolean", "false")
-                    .Replace("</instance>", "<method name='DefragAnalysis'><p name='DefragRecommended' type='boolean'>true</p></method></instance>"),
-                Inst("Win32_Process", "Name", "System"));
-            Assert.Equal(@"\\?\Volume{a1}\", Assert.Single(WMIController.GetSystemVolumes())["DeviceID"]);
-            Assert.Equal(@"\\?\Volume{c1}\", Assert.Single(WMIMethodsController.DefragAnalyzeVolumes())["DeviceID"]);
-            // IdeaPad: sem System Update, um registro vazio
-            Assert.Empty(Assert.Single(WMIController.GetTVSUInformation()));
-
-            Assert.Equal("true", Assert.Single(WMIMethodsController.UserAccountPassword())["Run"]);
-            Assert.Contains("netplwiz.exe", StubPrograms.Launched("netplwiz.exe"));
-
-            Key(@"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\LORRILIA.exe", true, "Path", "/opt/lorrilia");
-            Assert.Equal("Enum Out of Range", Assert.Throws<Exception>(() => WMIController.CreateHWSchedule("7", "12/11/2026 07:00:00")).Message);
-            Assert.Equal("0", Assert.Single(WMIController.CheckHWScheduleEnabled())["Result"]);
-            Assert.StartsWith("Value cannot be null", Assert.Single(AlertController.GetAlert("NoSuchCategory"))["ERRO"]);
-
-            DiagTests.InstallLorrilia("module Storage\r\ndevice nvme0|SSD\r\n");
-            var module = Assert.Single(DiagController.GetModules());
-            Assert.Equal(new[] { "Token", "DIV" }, module.Keys);
-            Assert.Equal("Storage", module["Token"]);
         }
 
         [Fact]

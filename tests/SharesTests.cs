@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using Business;
+using RenvoVel;
 using Xunit;
 using static LORRILIA.Tests.BusinessHost;
 
@@ -27,10 +27,10 @@ namespace LORRILIA.Tests
         public void PrintersAndFoldersShared()
         {
             Shares();
-            var printers = PrinterFolderSharedBusiness.GetPrintersShared();
+            var printers = WMIController.GetPrintersShared();
             Assert.Equal("HPLaser", Assert.Single(printers)["Name"]);
 
-            var folders = PrinterFolderSharedBusiness.GetFoldersShared();
+            var folders = WMIController.GetFoldersShared();
             Assert.Equal(new[] { "Docs", "Fotos" }, folders.Select(f => f["Name"]));
             Assert.Equal(@"C:\Docs", folders[0]["Path"]);
         }
@@ -39,9 +39,9 @@ namespace LORRILIA.Tests
         public void RemoveShare_GoneOnlyWhenDeleteSucceeds()
         {
             Shares();
-            Assert.Equal("0", PrinterFolderSharedBusiness.RemoveShare("Fotos")[0]["ReturnValue"]);
-            Assert.Equal("2", PrinterFolderSharedBusiness.RemoveShare("Docs")[0]["ReturnValue"]);
-            Assert.Equal(new[] { "Docs" }, PrinterFolderSharedBusiness.GetFoldersShared().Select(f => f["Name"]));
+            Assert.Equal("0", WMIController.RemoveShared("Fotos")[0]["ReturnValue"]);
+            Assert.Equal("2", WMIController.RemoveShared("Docs")[0]["ReturnValue"]);
+            Assert.Equal(new[] { "Docs" }, WMIController.GetFoldersShared().Select(f => f["Name"]));
         }
 
         [Fact]
@@ -49,12 +49,13 @@ namespace LORRILIA.Tests
         {
             var dir = Fresh();
             UseStubPrograms();
-            Assert.Equal("true", PrinterFolderSharedBusiness.PropertiesPrint("HP LaserJet")[0]["ReturnValue"]);
+            Assert.Equal("true", WMIController.PropertiesPrint("HP LaserJet")[0]["ReturnValue"]);
 
             var log = Path.Combine(dir, "launched.log");
             for (int i = 0; i < 50 && !File.Exists(log); i++)
                 Thread.Sleep(100);
-            Assert.Equal("rundll32.exe PRINTUI.DLL,PrintUIEntry /p /nHP LaserJet", File.ReadAllText(log).Trim());
+            // \\<máquina>\<impressora>; o Mono lê o "\\" da linha de comando como "\"
+            Assert.Equal(@"rundll32.exe PRINTUI.DLL,PrintUIEntry /p /n\" + Environment.MachineName + @"\HP LaserJet", File.ReadAllText(log).Trim());
         }
     }
 }

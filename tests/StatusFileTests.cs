@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using Business;
+using RenvoVel;
 using Xunit;
 
 namespace LORRILIA.Tests
@@ -17,7 +17,7 @@ namespace LORRILIA.Tests
             Environment.SetEnvironmentVariable("APPDATA", Path.Combine(dir, "Roaming"));
             Directory.CreateDirectory(Path.Combine(dir, "Roaming"));
 
-            SimpleTapBusiness.CreateSimpleTapXML();
+            WMIController.CreateSimpleTapXML();
 
             // O mesmo caminho que o código monta (com as barras do Windows).
             var file = Environment.GetEnvironmentVariable("APPDATA") + @"\LSC\Local Store\lorriliaStatus.xml";

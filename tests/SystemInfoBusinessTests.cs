@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using Business;
 using Microsoft.Win32;
+using RenvoVel;
 using Xunit;
 using static LORRILIA.Tests.BusinessHost;
 
@@ -33,7 +34,7 @@ namespace LORRILIA.Tests
             AddEvent("Microsoft-Windows-WindowsUpdateClient/Operational", 40, check, 100);
             ConfHistoryRestorePointBusiness.GetRestorePointData();
 
-            var os = Assert.Single(Business.SystemInfo.OperatingSystem.GetOperatingSystem());
+            var os = Assert.Single(WMIController.GetSystemInfoOperatingSystem());
 
             Assert.Equal("Microsoft Windows 10 Pro", os["Name"]);
             Assert.Equal("LORRILIA-PC", os["SystemName"]);
@@ -65,7 +66,7 @@ namespace LORRILIA.Tests
         {
             Fresh(Inst("Win32_Printer", "Caption", "HP LaserJet", "DriverName", "HP Universal Printing PCL 6", "DeviceID", "HP LaserJet", "Default:boolean", "true"),
                   Inst("Win32_Printer", "Caption", "Fax", "DriverName", "Microsoft Shared Fax Driver", "DeviceID", "Fax", "Default:boolean", "false"));
-            var printer = Assert.Single(Business.SystemInfo.Printers.GetPrinters());
+            var printer = Assert.Single(WMIController.GetSystemInfoPrinters());
             Assert.Equal("HP LaserJet", printer["Name"]);
             Assert.Equal("HP Universal Printing PCL 6", printer["Model"]);
             Assert.Equal("True", printer["IsDefault"]);
@@ -76,10 +77,10 @@ namespace LORRILIA.Tests
         {
             Fresh(Inst("Win32_PnPSignedDriver", "DeviceName", "Synaptics FP Sensors (WBF) (PID=00a2)", "Caption", "Synaptics Fingerprint Sensor"),
                   Inst("Win32_PnPSignedDriver", "DeviceName", "Intel Audio", "Caption", "Intel Audio"));
-            Assert.Empty(Business.SystemInfo.FingerPrint.GetFingerPrint());
+            Assert.Empty(WMIController.GetSystemInfoFingerPrint());
 
             Fresh(Inst("Win32_PnPSignedDriver", "DeviceName", "Validity Fingerprint Sensor", "Caption", "Validity Sensor"));
-            var finger = Assert.Single(Business.SystemInfo.FingerPrint.GetFingerPrint());
+            var finger = Assert.Single(WMIController.GetSystemInfoFingerPrint());
             Assert.Equal("Validity Sensor", finger["Name"]);
         }
 
@@ -96,7 +97,7 @@ namespace LORRILIA.Tests
             using (var key = Registry.LocalMachine.CreateSubKey(Networks + @"\{6A4C0B1D-0000-4000-8000-000000000001}"))
                 key.SetValue("Category", 1);
 
-            var profiles = Business.SystemInfo.Firewall.GetFirewall();
+            var profiles = WMIController.GetSystemInfoFirewall();
 
             Assert.Equal(new[] { "Domain", "Private", "Public" }, profiles.Select(p => p["Profile"]));
             Assert.Equal(new[] { "False", "True", "True" }, profiles.Select(p => p["Enabled"]));

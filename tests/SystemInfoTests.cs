@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using Business;
-using Business.SystemInfo;
 using Microsoft.Win32;
+using RenvoVel;
 using Xunit;
 
 namespace LORRILIA.Tests
@@ -42,43 +41,51 @@ namespace LORRILIA.Tests
         public void EverySystemInfoCallReadsTheHost()
         {
             var reg = Host.Registry;
+            var culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;   // "n2" dos tamanhos
-            File.WriteAllText(Path.Combine(Host.Fresh(), "wmi.xml"), Wmi);
-            using (var program = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\LorriliaSysInfoTest"))
+            try
             {
-                program.SetValue("DisplayName", "Lorrilia SysInfo Test");
-                program.SetValue("DisplayVersion", "1.2.3");
-            }
-            using (var browsers = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Clients\StartMenuInternet"))
-            {
-                browsers.SetValue("", "LorriliaBrowser.exe");
-                using (var browser = browsers.CreateSubKey("LorriliaBrowser.exe"))
+                File.WriteAllText(Path.Combine(Host.Fresh(), "wmi.xml"), Wmi);
+                using (var program = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\LorriliaSysInfoTest"))
                 {
-                    browser.SetValue("", "Lorrilia Browser");
-                    browser.CreateSubKey(@"shell\open\command").SetValue("", "\"C:\\Browser\\browser.exe\" --new");
+                    program.SetValue("DisplayName", "Lorrilia SysInfo Test");
+                    program.SetValue("DisplayVersion", "1.2.3");
                 }
-            }
+                using (var browsers = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Clients\StartMenuInternet"))
+                {
+                    browsers.SetValue("", "LorriliaBrowser.exe");
+                    using (var browser = browsers.CreateSubKey("LorriliaBrowser.exe"))
+                    {
+                        browser.SetValue("", "Lorrilia Browser");
+                        browser.CreateSubKey(@"shell\open\command").SetValue("", "\"C:\\Browser\\browser.exe\" --new");
+                    }
+                }
 
-            var antivirus = Antivirus.GetAntivirus();   // productState 0x061110: ligado, definições desatualizadas
-            Assert.Equal("Windows Defender", Value(antivirus, "Name"));
-            Assert.Equal("True", antivirus[0]["Enabled"]);
-            Assert.Equal("False", antivirus[0]["UpToDate"]);
-            Assert.Equal("E:", Value(CdRomDrive.GetDiskDrive(), "Drive"));
-            Assert.Equal("1366", Value(Display.GetDisplay(), "ScreenWidth"));
-            Assert.Equal("465.76 GB", Value(HardDrives.GetHardDrive(), "Size"));
-            var programs = InstalledPrograms.GetInstalledPrograms();
-            Assert.Contains(programs, p => p["Name"] == "Lorrilia SysInfo Test" && p["Version"] == "1.2.3");
-            Assert.Equal("00000416", Value(Keyboard.GetKeyboard(), "Layout"));
-            Assert.Equal("HID Keyboard Device", Assert.Single(InputDevices.GetInputDevices())["Name"]);
-            Assert.Equal("20L5CTO1WW", Value(Motherboard.GetMotherboard(), "Name"));
-            Assert.Equal("3", Value(Mouse.GetMouse(), "NumberOfButtons"));
-            Assert.Equal("Intel Ethernet", Assert.Single(NetworkCard.GetNetworkCard())["Name"]);
-            Assert.Equal("2.40 GHz", Value(Processors.GetProcessors(), "Speed"));
-            Assert.Equal("Realtek High Definition Audio", Value(SoundCard.GetSoundCard(), "Name"));
-            Assert.Equal("OneDrive.exe /background", Value(StartupPrograms.GetStartupPrograms(), "Command"));
-            Assert.Equal("1024 MB", Value(VideoCard.GetVideoCard(), "Memory"));
-            Assert.Contains(WebBrowsers.GetWebBrowsers(),
-                b => b["Name"] == "Lorrilia Browser" && b["Path"] == @"C:\Browser\browser.exe" && b["IsDefault"] == "True");
+                var antivirus = WMIController.GetSystemInfoAntivirus();   // productState 0x061110: ligado, definições desatualizadas
+                Assert.Equal("Windows Defender", Value(antivirus, "Name"));
+                Assert.Equal("True", antivirus[0]["Enabled"]);
+                Assert.Equal("False", antivirus[0]["UpToDate"]);
+                Assert.Equal("E:", Value(WMIController.GetSystemInfoCdRomDrive(), "Drive"));
+                Assert.Equal("1366", Value(WMIController.GetSystemInfoMonitor(), "ScreenWidth"));
+                Assert.Equal("465.76 GB", Value(WMIController.GetSystemInfoHardDrive(), "Size"));
+                var programs = WMIController.GetSystemInfoInstalledPrograms();
+                Assert.Contains(programs, p => p["Name"] == "Lorrilia SysInfo Test" && p["Version"] == "1.2.3");
+                Assert.Equal("00000416", Value(WMIController.GetSystemInfoKeyboard(), "Layout"));
+                Assert.Equal("HID Keyboard Device", Assert.Single(WMIController.GetSystemInfoInputDevices32())["Name"]);
+                Assert.Equal("20L5CTO1WW", Value(WMIController.GetSystemInfoMotherboard(), "Name"));
+                Assert.Equal("3", Value(WMIController.GetSystemInfoMouse(), "NumberOfButtons"));
+                Assert.Equal("Intel Ethernet", Assert.Single(WMIController.GetSystemInfoNetworkCard())["Name"]);
+                Assert.Equal("2.40 GHz", Value(WMIController.GetSystemInfoProcessors(), "Speed"));
+                Assert.Equal("Realtek High Definition Audio", Value(WMIController.GetSystemInfoSoundCard(), "Name"));
+                Assert.Equal("OneDrive.exe /background", Value(WMIController.GetSystemInfoStartupPrograms(), "Command"));
+                Assert.Equal("1024 MB", Value(WMIController.GetSystemInfoVideoCard(), "Memory"));
+                Assert.Contains(WMIController.GetSystemInfoWebBrowsers(),
+                    b => b["Name"] == "Lorrilia Browser" && b["Path"] == @"C:\Browser\browser.exe" && b["IsDefault"] == "True");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]
@@ -86,7 +93,7 @@ namespace LORRILIA.Tests
         {
             File.WriteAllText(Path.Combine(Host.Fresh(), "wmi.xml"), Wmi);
 
-            var cpu = Assert.Single(ProcessorBusiness.GetCPU());
+            var cpu = Assert.Single(WMIController.GetCPUs());
             Assert.Equal("Intel Core i5", cpu["Name"]);
             Assert.Equal("4", cpu["NumberOfCores"]);
             Assert.Equal("2400", cpu["MaxClockSpeed"]);

@@ -1,12 +1,13 @@
 using System;
 using System.IO;
 using Microsoft.Win32;
+using RenvoVel;
 using TaskSchdlr;
 using Xunit;
 
 namespace LORRILIA.Tests
 {
-    // J12: as tarefas agendadas, pelas chamadas de WMIController a TaskSchdlr.Task.
+    // J12: as tarefas agendadas, por WMIController e pelas suas chamadas a TaskSchdlr.Task.
     public class TaskSchedulerTests
     {
         private const string HW_SCAN = "LORRILIAHardwareScan";
@@ -25,21 +26,24 @@ namespace LORRILIA.Tests
         public void HWScheduleCreateCheckAndRemove()
         {
             Install();
-            TaskSchdlr.Task.CreateHWSchedule(ScheduleFrequency.Weekly, "12/11/2026 07:00:00");
+            Assert.Equal("0", Assert.Single(WMIController.CheckHWScheduleEnabled())["Result"]);
+            WMIController.CreateHWSchedule("2", "12/11/2026 07:00:00");   // Weekly
+            Assert.Equal("1", Assert.Single(WMIController.CheckHWScheduleEnabled())["Result"]);
             var info = TaskSchdlr.Task.GetTaskInformation(TaskSchdlr.Task.PATH_FOLDER, HW_SCAN);
-            Assert.Equal("True", info["Enabled"]);
             Assert.Equal("2026-12-11T07:00:00", info["StartBoundary"]);
             Assert.Equal("P7D", info["Interval"]);
             Assert.Equal(Path.Combine(LORRILIA_DIR, "LORRILIA.exe"), info["Program"]);
             Assert.Equal("-diag HWScan", info["Arguments"]);
 
-            // None: a tarefa fica, desabilitada (CheckHWScheduleEnabled dá 0)
-            TaskSchdlr.Task.CreateHWSchedule(ScheduleFrequency.None, "12/11/2026 07:00:00");
+            // None: a tarefa fica, desabilitada; fora do enum, erro
+            WMIController.CreateHWSchedule("0", "12/11/2026 07:00:00");
             Assert.Equal("False", TaskSchdlr.Task.GetTaskInformation(TaskSchdlr.Task.PATH_FOLDER, HW_SCAN)["Enabled"]);
+            Assert.Equal("0", Assert.Single(WMIController.CheckHWScheduleEnabled())["Result"]);
+            Assert.Equal("Enum Out of Range", Assert.Throws<Exception>(() => WMIController.CreateHWSchedule("7", "12/11/2026 07:00:00")).Message);
 
-            Assert.True(TaskSchdlr.Task.RemoveTask(HW_SCAN, TaskSchdlr.Task.PATH_FOLDER));
+            Assert.Equal("True", Assert.Single(WMIController.RemoveHardwareScanTask())["RemoveTask"]);
             Assert.Null(TaskSchdlr.Task.GetTaskInformation(TaskSchdlr.Task.PATH_FOLDER, HW_SCAN));
-            Assert.False(TaskSchdlr.Task.RemoveTask(HW_SCAN, TaskSchdlr.Task.PATH_FOLDER));
+            Assert.Equal("False", Assert.Single(WMIController.RemoveHardwareScanTask())["RemoveTask"]);
         }
 
         [Fact]

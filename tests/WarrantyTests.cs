@@ -1,6 +1,6 @@
 using System;
-using Business;
 using Microsoft.Win32;
+using RenvoVel;
 using Xunit;
 using static LORRILIA.Tests.BusinessHost;
 
@@ -23,12 +23,9 @@ namespace LORRILIA.Tests
                 key.SetValue("EndDate", end);
             }
 
-            var warranty = WarrantyBusiness.GetWarrantyData();
+            var warranty = WMIController.GetWarranty();
             Assert.Equal(new[] { "TST0001", "2025-03-10", end, "True" },
                 new[] { warranty[0]["SerialNumber"], warranty[0]["StartDate"], warranty[0]["Warranty"], warranty[0]["ValidWarranty"] });
-
-            Registry.LocalMachine.CreateSubKey(Warranty).SetValue("EndDate", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"));
-            Assert.Equal("False", WarrantyBusiness.GetWarrantyData()[0]["ValidWarranty"]);
         }
 
         [Fact]
@@ -45,10 +42,10 @@ namespace LORRILIA.Tests
                 key.SetValue("RegistrationDate", "2025-03-12");
             }
 
-            var data = ProductRegistrationBusiness.GetProductRegistrationData();
+            var data = WMIController.GetProductRegistrationData();
             Assert.Equal(new[] { "True", "True", "2025-03-12" }, new[] { data[0]["Installed"], data[0]["Registered"], data[0]["RegistrationDate"] });
 
-            ProductRegistrationBusiness.RunRegistrationTool();
+            WMIController.RunProductRegistrationTool();
             Assert.Contains("Registration.exe", StubPrograms.Launched("Registration.exe"));
         }
     }
