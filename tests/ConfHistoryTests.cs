@@ -136,6 +136,9 @@ namespace LORRILIA.Tests
             ConfHistoryCriticalEvents.GetCriticalEventsData();
             Wmi(Event("Faulting application A.exe") + Event("Faulting application B.exe"));
             ConfHistoryCriticalEvents.GetCriticalEventsData();
+            // A sai do log do sistema: não volta ao histórico
+            Wmi(Event("Faulting application B.exe"));
+            ConfHistoryCriticalEvents.GetCriticalEventsData();
 
             var day = ConfHistoryCriticalEvents.GetCriticalEventsDataByDay(Day, Month, Year);
             Assert.Equal(2, day.Count);

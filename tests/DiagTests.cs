@@ -13,7 +13,7 @@ namespace LORRILIA.Tests
     {
         const string Data = "module Storage\r\ndevice nvme0|SAMSUNG MZVLB256\r\ntest SMART Status Test|storage_smart\r\n"
             + "module Cpu\r\ndevice cpu0|Intel Core i5\r\ntest CPU Quick Test|cpu_quick\r\n"
-            + "module Optical\r\ntest Optical Read Test|optical_read\r\n";
+            + "module Optical\r\ntest Optical Read Test|optical_read\r\n" + "module Memory\r\ndevice dimm0|DDR4 8GB\r\n";
 
         // Um PC novo com o LORRILIA instalado: App Paths\LORRILIA.exe "Path" aponta para <host>/LORRILIA, que tem o
         // stand-in do cli.exe em App/ldiag/x64 (onde o DiagBusiness procura) e o do LORRILIA.exe; ldiag.txt é o que o cli sabe.
@@ -43,7 +43,7 @@ namespace LORRILIA.Tests
 
             // Optical não tem dispositivos: fica de fora
             var modules = DiagController.GetModules();
-            Assert.Equal(new[] { "Storage", "Cpu" }, modules.Select(m => m["Token"]));
+            Assert.Equal(new[] { "Storage", "Cpu", "Memory" }, modules.Select(m => m["Token"]));
             Assert.Equal(new[] { "Token", "DIV" }, modules[0].Keys);
             var device = Assert.Single(DiagController.GetDevices("Storage"));
             Assert.Equal("nvme0", device["Id"]);
@@ -51,8 +51,8 @@ namespace LORRILIA.Tests
             var test = Assert.Single(DiagController.GetTests("Cpu"));
             Assert.Equal(new[] { "CPU Quick Test", "cpu_quick", "Cpu" }, new[] { test["Name"], test["Id"], test["Token"] });
             Assert.Equal(new[] { "storage_smart", "cpu_quick" }, DiagController.GetAllTests().Select(t => t["Id"]));
-            // GetAllDevices só junta os módulos que vêm depois de "Memory" na ordem alfabética
-            Assert.Equal("nvme0", Assert.Single(DiagController.GetAllDevices())["Id"]);
+            // GetAllDevices junta os dispositivos de todos os módulos menos Memory
+            Assert.Equal(new[] { "nvme0", "cpu0" }, DiagController.GetAllDevices().Select(d => d["Id"]));
         }
 
         [Fact]
@@ -87,6 +87,12 @@ namespace LORRILIA.Tests
                 for (int i = 0; i < 50 && (log = File.ReadAllText(proxy)).LastIndexOf("RETURN") < log.LastIndexOf("CANCELED"); i++)
                     Thread.Sleep(100);
                 Assert.InRange(log.LastIndexOf("CANCELED"), 0, log.LastIndexOf("RETURN"));
+
+                // Um cli que escreve na saída de erro mais do que cabe no pipe não trava o RunDiag
+                var cli = Path.Combine(Environment.GetEnvironmentVariable("STUB_HOST_DIR"), "LORRILIA", "App", "ldiag", "x64", "cli.exe");
+                File.WriteAllText(cli, "#!/bin/sh\nyes warning | head -c 200000 >&2\necho FINISHED\n");
+                System.Diagnostics.Process.Start("chmod", "+x \"" + cli + "\"").WaitForExit();
+                Assert.True(Task.Run(() => DiagController.RunDiag("-MStorage")).Wait(10000));
             }
             finally
             {
@@ -100,8 +106,9 @@ namespace LORRILIA.Tests
             var host = InstallLorrilia(Data);
             var wmi = Path.Combine(host, "wmi.xml");
             var log = Path.Combine(host, "launched.log");
-            const string running = "<wmi><namespace name='root\\cimv2'><instance class='Win32_Process'><p name='Caption'>LORRILIA.exe</p>"
-                + "<p name='CommandLine'>\"C:\\Program Files\\LORRILIA\\LORRILIA.exe\" {0}</p></instance></namespace></wmi>";
+            // A primeira instância não deixa ler a linha de comando (processo de outro usuário)
+            const string running = "<wmi><namespace name='root\\cimv2'><instance class='Win32_Process'><p name='Caption'>LORRILIA.exe</p></instance>"
+                + "<instance class='Win32_Process'><p name='Caption'>LORRILIA.exe</p><p name='CommandLine'>\"C:\\Program Files\\LORRILIA\\LORRILIA.exe\" {0}</p></instance></namespace></wmi>";
 
             // Já rodando um diagnóstico: nada a fazer
             File.WriteAllText(wmi, string.Format(running, "-diag HWScan"));
@@ -109,11 +116,20 @@ namespace LORRILIA.Tests
             // Aberto pelo usuário (-l <cultura>): pede o scan
             File.WriteAllText(wmi, string.Format(running, "-l en-US"));
             DiagController.RunHardwareScan();
+            // Uma instância atualizando (-updatestatus): o scan espera ela terminar
+            var updater = Path.Combine(Directory.CreateDirectory(Path.Combine(host, "bin")).FullName, "LORRILIA");
+            File.Copy("/bin/sleep", updater);
+            using (var updating = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(updater, "2") { UseShellExecute = false }))
+            {
+                File.WriteAllText(wmi, string.Format(running, "-updatestatus"));
+                DiagController.RunHardwareScan();
+                Assert.True(updating.HasExited);
+            }
 
-            for (int i = 0; i < 50 && !File.Exists(log); i++)
+            for (int i = 0; i < 50 && !(File.Exists(log) && File.ReadAllLines(log).Length == 2); i++)
                 Thread.Sleep(100);
             Thread.Sleep(200);
-            Assert.Equal(new[] { "LORRILIA.exe -diag HWScan" }, File.ReadAllLines(log));
+            Assert.Equal(new[] { "LORRILIA.exe -diag HWScan", "LORRILIA.exe -diag HWScan" }, File.ReadAllLines(log));
         }
     }
 }

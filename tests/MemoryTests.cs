@@ -57,15 +57,10 @@ namespace LORRILIA.Tests
             Assert.Equal(@"C:\pagefile.sys", memory[1]["PageFile"]);
         }
 
-        // Um instante dentro da janela de "ontem" que GetEventAlertsMemory consulta (timediff entre os dois limites).
+        // Meio-dia de ontem: dentro da janela (ontem, de 0h a 24h) que GetEventAlertsMemory consulta.
         static DateTime InsideWindow()
         {
-            long upper = long.Parse(MemoryPerformanceBusiness.TimeFromYesterDay00h);
-            long lower = long.Parse(MemoryPerformanceBusiness.TimeFromYesterDay24h);
-            // Entre 0h e 1h a janela do código tem largura zero (precedência dos operadores no cálculo): alarga-se aqui.
-            if (upper - lower < 600000)
-                MemoryPerformanceBusiness.TimeFromYesterDay24h = (lower = upper - 3600000).ToString();
-            return DateTime.Now.AddMilliseconds(-(upper + lower) / 2);
+            return DateTime.Today.AddHours(-12);
         }
 
         static void PlaEvents(int processId, int count)
@@ -90,10 +85,12 @@ namespace LORRILIA.Tests
             AddEvent(Pla, 2031, t.AddMinutes(1), pid);
             AddEvent(Pla, 2031, t, 999);                           // outro processo
             AddEvent(Pla, 2031, DateTime.Now.AddMinutes(-1), pid); // fora da janela
+            AddEvent(Pla, 2031, DateTime.Today.AddSeconds(-1), pid); // último segundo de ontem
+            AddEvent(Pla, 2031, DateTime.Today.AddSeconds(1), pid);  // hoje
 
             var events = WMIController.GetMemoryData();
 
-            Assert.Equal(2, events.Count);
+            Assert.Equal(3, events.Count);
             Assert.All(events, e => Assert.Equal("2031", e["Event ID"]));
             Assert.All(events, e => Assert.Equal(pid.ToString(), e["Process ID"]));
         }

@@ -23,6 +23,10 @@ namespace LORRILIA.Tests
             Assert.Equal("true", added[0]["Create"]);
             Assert.Equal("true", added[0]["Run"]);
             Assert.Equal("true", added[0]["ReturnValue"]);
+            // O conjunto não dá controle total a Todos (WD) nem usa o SID de grupo de outra máquina
+            var security = System.Xml.Linq.XElement.Load(Path.Combine(dir, "pla", "LORRILIA Test.xml")).Element("Security").Value;
+            Assert.DoesNotContain("(A;;FA;;;WD)", security);
+            Assert.DoesNotContain("S-1-5-21-", security);
             var pid = Process.GetCurrentProcess().Id.ToString();
             Assert.Equal(pid, alerts.ProcessId);
             Assert.Equal("plaRunning", alerts.RunAlert("LORRILIA Test").Single()["Current Status"]);
@@ -56,10 +60,11 @@ namespace LORRILIA.Tests
             var rows = EventAlert.GetEventAlert(EventAlert.EventViewerPath, query);
 
             Assert.Equal(2, rows.Count);
-            Assert.Equal(new[] { "Event ID", "Process ID", "ThreadId", "Time Created", "Properties[0]", "Properties[1]", "Publisher", "Decription", "DIV" }, rows[0].Keys);
+            Assert.Equal(new[] { "Event ID", "Process ID", "ThreadId", "Time Created", "Properties[0]", "Properties[1]", "Properties[2]", "Publisher", "Decription", "DIV" }, rows[0].Keys);
             Assert.Equal("2031", rows[0]["Event ID"]);
             Assert.Equal("4242", rows[1]["Process ID"]);
             Assert.Equal("93", rows[0]["Properties[1]"]);
+            Assert.Equal("90", rows[0]["Properties[2]"]);
             Assert.Equal("Microsoft-Windows-Diagnosis-PLA", rows[0]["Publisher"]);
 
             var erro = EventAlert.GetEventAlert("Lorrilia-Missing/Operational", EventAlert.AlertsStartedEvent).Single();

@@ -101,6 +101,10 @@ namespace LORRILIA.Tests
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Evritra\PWRMGRV", false);
             var none = Assert.Single(WMIController.GetBatteryData32());
             Assert.Equal(new[] { "false", "-1" }, new[] { none["BatterySoftwareInstaled"], none["ID"] });
+
+            // O LorriliaService32 falha (WMI sem a classe do produto): a bateria do SystemInfo traz o ERRO dele
+            Wmi("Win32_Battery");
+            Assert.StartsWith("Invalid class", Assert.Single(WMIController.GetSystemInfoBattery())["ERRO"]);
         }
 
         [Fact]

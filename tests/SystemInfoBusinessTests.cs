@@ -27,6 +27,7 @@ namespace LORRILIA.Tests
             var reg = Host.Registry;
             Fresh(Inst("Win32_OperatingSystem", "Caption", "Microsoft Windows 10 Pro", "BuildNumber", "19045", "CSName", "LORRILIA-PC",
                        "WindowsDirectory", @"C:\WINDOWS", "SystemDirectory", @"C:\WINDOWS\system32"),
+                  Inst("Win32_WinSAT", "WinSPRLevel:real32", "5.9", "GraphicsScore:real32", "6.6", "CPUScore:real32", "7.1"),
                   RestorePoint(7, "Windows Update", DateTime.Now.AddDays(-1)));
             using (var key = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update\"))
                 key.SetValue("AUOptions", 4);
@@ -38,6 +39,7 @@ namespace LORRILIA.Tests
 
             Assert.Equal("Microsoft Windows 10 Pro", os["Name"]);
             Assert.Equal("LORRILIA-PC", os["SystemName"]);
+            Assert.Equal(new[] { "5.9", "6.6" }, new[] { os["BaseScore"], os["GraphicsAeroSubscore"] });
             Assert.Equal("True", os["AutomaticUpdates"]);
             Assert.Equal(check.ToString("MM/dd/yyyy HH:mm:ss", new CultureInfo("en-US")), os["Lastchecked"]);
             Assert.Equal("True", os["SystemRestoreEnabled"]);
@@ -79,9 +81,11 @@ namespace LORRILIA.Tests
                   Inst("Win32_PnPSignedDriver", "DeviceName", "Intel Audio", "Caption", "Intel Audio"));
             Assert.Empty(WMIController.GetSystemInfoFingerPrint());
 
-            Fresh(Inst("Win32_PnPSignedDriver", "DeviceName", "Validity Fingerprint Sensor", "Caption", "Validity Sensor"));
+            Fresh(Inst("Win32_PnPSignedDriver", "DeviceName", "Validity Fingerprint Sensor", "Caption", "Validity Sensor", "Manufacturer", "Validity",
+                       "DriverName", "vfs5011.sys", "DriverProviderName", "Synaptics", "DriverVersion", "4.5.237.0"));
             var finger = Assert.Single(WMIController.GetSystemInfoFingerPrint());
-            Assert.Equal("Validity Sensor", finger["Name"]);
+            Assert.Equal(new[] { "Validity Sensor", "Validity", "vfs5011.sys", "Synaptics", "4.5.237.0" },
+                         new[] { finger["Name"], finger["Manufacturer"], finger["Driver"], finger["DriverProvider"], finger["DriverVersion"] });
         }
 
         [Fact]

@@ -95,7 +95,7 @@ namespace Business
                 SaveNewList(lstCurrentCriticalEvents, lstLastCriticalEvents, DifferencesList);
             }
 
-            List<CriticalEventsLOG> priorCriticalEvents = GetProgramCriticalEvents(lstCurrentCriticalEvents, lstLastCriticalEvents, DifferencesList.ToList());
+            List<CriticalEventsLOG> priorCriticalEvents = GetProgramCriticalEvents(lstCurrentCriticalEvents, lstLastCriticalEvents, DifferencesList.Intersect(lstCurrentCriticalEvents).ToList());
 
             SaveListLog(priorCriticalEvents);
 

@@ -111,11 +111,11 @@ namespace Business
 
 
                     logItem.Name = item.Name;
-                    if (lstCurrentStartup.FirstOrDefault(c => c.Name.Equals(item.Name)) != null)
+                    if (lstCurrentStartup.FirstOrDefault(c => c.Command == item.Command) != null)
                     {                        
                         logItem.Command = "Add";
                     }
-                    else if (lstLastStartup.FirstOrDefault(c => c.Name.Equals(item.Name)) != null)
+                    else if (lstLastStartup.FirstOrDefault(c => c.Command == item.Command) != null)
                     {
                         logItem.Command = "Remove";
                     }

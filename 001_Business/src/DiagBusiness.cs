@@ -160,7 +160,7 @@ namespace Business
             List<Entity.DiagnosticDevice> lstDiagnosticDevice = new List<Entity.DiagnosticDevice>();
             foreach (Entity.DiagnosticModule module in list)
             {
-                if (String.Compare(module.Token, "Memory", true) > 0)
+                if (String.Compare(module.Token, "Memory", true) != 0)
                 {
                     lstDiagnosticDevice.AddRange(GetDevices(module.Token));
                 }
@@ -175,6 +175,7 @@ namespace Business
             procStartInfo.FileName = cliPath;
             procStartInfo.Arguments = PARAMETER_LORRILIA_PROTOCOL_FORMAT + " " + parameters;
 
+            cliProcess?.Dispose();
             cliProcess = new Process();
             cliProcess.StartInfo = procStartInfo;
             cliProcess.StartInfo.UseShellExecute = false;
@@ -185,6 +186,7 @@ namespace Business
             cliProcess.OutputDataReceived += new DataReceivedEventHandler(cliProcess_OutputDataReceived);
             cliProcess.Start();
             cliProcess.BeginOutputReadLine();
+            cliProcess.BeginErrorReadLine();
             cliProcess.WaitForExit();
 
         }
@@ -205,8 +207,9 @@ namespace Business
 
         public void StopDiag()
         {
-            if (cliProcess != null && cliProcess.StandardInput != null)
+            if (cliProcess != null && cliProcess.StandardInput != null && !cliProcess.HasExited)
             {
+                cliProcess.Exited -= cliProcess_Exited;
                 cliProcess.Exited += cliProcess_Exited;
                 cliProcess.StandardInput.Write(PARAMETER_CANCEL_DIAG);
             }
@@ -237,7 +240,7 @@ namespace Business
                 else if (proc.Contains(LORRILIA_UPDATE_STATUS_ARGS) || proc.Contains(LORRILIA_REBOOT_COUNT_ARGS) || proc.Contains(LORRILIA_CAN_UPDATE_ARGS))
                 {
                     Process[] pc = null;
-                    pc = Process.GetProcessesByName(LORRILIA_APPLICATION_ID);
+                    pc = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(LORRILIA_APPLICATION_ID));
 
                     if (pc != null && pc.Length > 0)
                     {

@@ -34,11 +34,7 @@ namespace Business
                 DateTime.Now.Millisecond;
 
             TimeFromYesterDay00h = yesterDayTime.ToString();
-            TimeFromYesterDay24h = (86400000 - 
-                DateTime.Now.Hour * 60 * 60 * 1000+
-                DateTime.Now.Minute * 60 * 1000 +
-                DateTime.Now.Second * 1000 +
-                DateTime.Now.Millisecond).ToString();
+            TimeFromYesterDay24h = presentDayTime.ToString();
         }
              
 
@@ -105,15 +101,15 @@ namespace Business
                 {
                     if (qtd <= 20)
                     {
-                        eventId += (eventId.Length > 0 ? " or " : "") + "@ProcessID=" + item2.ElementAt(1).Value.ToString();
+                        eventId += (eventId.Length > 0 ? " or " : "") + "@ProcessID=" + item2["Process ID"];
                     }
                     qtd = qtd + 1;
                 }                
                 return eventId;
             }
-            catch (Exception ex)
+            catch (Exception)
             {                
-                return ex.Message;
+                return "@ProcessID=0";
             }
         }
 

@@ -9,7 +9,7 @@ namespace Business {
             String escapedName = (processName ?? String.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"");
             ManagementObjectSearcher mos = new ManagementObjectSearcher(@"root\CIMV2", "SELECT CommandLine FROM  Win32_Process WHERE Caption = \"" + escapedName + "\"");
             foreach (ManagementObject queryObj in mos.Get()) {
-                targetProcessStartArguments.Add(queryObj["CommandLine"].ToString());
+                targetProcessStartArguments.Add(Util.GetValue(queryObj["CommandLine"]));
             }
             return targetProcessStartArguments;
         }

@@ -4,7 +4,7 @@ using System.Management;
 namespace Business
 {
     /// <summary>
-    /// Senhas: as contas de usuário locais e se cada uma tem senha
+    /// Senhas: as contas de usuário locais e se cada uma exige senha (HasPassword: o PasswordRequired do WMI)
     /// </summary>
     public static class SecurityBusiness
     {

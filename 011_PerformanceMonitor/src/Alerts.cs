@@ -43,14 +43,13 @@ namespace PerformanceMonitor
                 plaAlert.SampleInterval = SampleInterval;
                 plaSetUp.SubdirectoryFormatPattern = "yyyyMMdd\\-NNNNNN";
                 plaSetUp.Keywords = new string[1] { plaAlert.name };
-                plaSetUp.Security = "O:BAG:S-1-5-21-3157723417-3947728166-1804243203-513D:AI(A;;FA;;;SY)(A;;FA;;;BA)(A;;FA;;;WD)(A;;FR;;;LU)(A;;0x1301ff;;;S-1-5-80-2661322625-712705077-2999183737-3043590567-590698655)(A;ID;FA;;;SY)(A;ID;FA;;;BA)(A;ID;0x1200ab;;;LU)(A;ID;FR;;;AU)(A;ID;FR;;;LS)(A;ID;FR;;;NS)";
+                plaSetUp.Security = "O:BAG:DUD:AI(A;;FA;;;SY)(A;;FA;;;BA)(A;;FR;;;LU)(A;;0x1301ff;;;S-1-5-80-2661322625-712705077-2999183737-3043590567-590698655)(A;ID;FA;;;SY)(A;ID;FA;;;BA)(A;ID;0x1200ab;;;LU)(A;ID;FR;;;AU)(A;ID;FR;;;LS)(A;ID;FR;;;NS)";
                 plaSetUp.Commit("service\\" + plaAlert.name, null, CommitMode.plaValidateOnly);
                 plaSetUp.Commit("service\\" + plaAlert.name, null, CommitMode.plaCreateOrModify);
                 dicionario.Add("Create", "true");
                 if (Start)
                 {
-                    RunAlert(plaAlert.name);
-                    dicionario.Add("Run", "true");
+                    dicionario.Add("Run", RunAlert(plaAlert.name)[0].ContainsKey("ERRO") ? "false" : "true");
                 }
                 else
                 {
@@ -82,8 +81,7 @@ namespace PerformanceMonitor
                 {
                     plaSetUp.start(true);
                     dicionario.Add("New Status", plaSetUp.Status.ToString());
-                    SaveEventId(NameAlert);
-                    dicionario.Add("ProcessId save in EventViewer", "true");
+                    dicionario.Add("ProcessId save in EventViewer", SaveEventId(NameAlert) ? "true" : "false");
                 }
                 lista.Add(dicionario);
                 return lista;
@@ -107,7 +105,7 @@ namespace PerformanceMonitor
                     ? "\"" + NameAlert.Replace("\"", string.Empty) + "\""
                     : "'" + NameAlert + "'";
                 List<Dictionary<string, string>> lista = EventAlert.GetEventAlert(EventAlert.EventViewerPath, "*[System/EventID=1003 and UserData/DataCollectorSetStart/Name=" + nameLiteral + "]");
-                _processId = lista.Last().ElementAt(1).Value;
+                _processId = lista.Last()["Process ID"];
                 dic.Add("Properties[1]: {0}", _processId);
 
                 string temp = "AlertName=" + NameAlert + "\n";

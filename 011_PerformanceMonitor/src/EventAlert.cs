@@ -62,7 +62,7 @@ namespace PerformanceMonitor
             
             try
             {
-                EventLogReader eventLogReader = EventQuery.getEvent(pathEvent, queryString);
+                using EventLogReader eventLogReader = EventQuery.getEvent(pathEvent, queryString);
                 EventRecord eventRecord = eventLogReader.ReadEvent();
                             
                 while (eventRecord != null)
@@ -71,7 +71,7 @@ namespace PerformanceMonitor
                     dicionario.Add("Process ID", eventRecord.ProcessId.ToString());
                     dicionario.Add("ThreadId", eventRecord.ThreadId.ToString());
                     dicionario.Add("Time Created", eventRecord.TimeCreated.ToString());
-                    for (int i = 1; i < eventRecord.Properties.Count; i++)
+                    for (int i = 1; i <= eventRecord.Properties.Count; i++)
                     {
                         dicionario.Add("Properties[" + (i - 1).ToString() + "]", eventRecord.Properties[i - 1].Value.ToString().ToString());
                     }
@@ -81,6 +81,7 @@ namespace PerformanceMonitor
                     lista.Add(dicionario);
                     dicionario = new Dictionary<string, string>();
 
+                    eventRecord.Dispose();
                     eventRecord = eventLogReader.ReadEvent();
 
                 }

@@ -39,7 +39,7 @@ namespace System.Diagnostics.Eventing.Reader
         }
     }
 
-    public class EventLogReader
+    public class EventLogReader : IDisposable
     {
         private readonly Queue<EventRecord> _events = new Queue<EventRecord>();
 
@@ -81,6 +81,8 @@ namespace System.Diagnostics.Eventing.Reader
         {
             return _events.Count > 0 ? _events.Dequeue() : null;
         }
+
+        public void Dispose() { }
     }
 
     public class EventProperty
@@ -89,11 +91,13 @@ namespace System.Diagnostics.Eventing.Reader
         public object Value { get; private set; }
     }
 
-    public class EventRecord
+    public class EventRecord : IDisposable
     {
         private readonly XElement _event;
 
         internal EventRecord(XElement ev) { _event = ev; }
+
+        public void Dispose() { }
 
         private XElement System { get { return _event.Element("System"); } }
 

@@ -22,7 +22,7 @@ namespace Business.Alert
             eventsAlert = MemoryPerformanceBusiness.GetEventAlertsMemory();
             foreach (Dictionary<string, string> ev in eventsAlert)
             {
-                datePrev.AddSeconds(15);
+                datePrev = datePrev.AddSeconds(15);
                 var itemValue = ev.ElementAt(3);
                 dt = Convert.ToDateTime(itemValue.Value.ToString()) - datePrev;
                 if (dt.TotalSeconds <= 15)
@@ -35,8 +35,13 @@ namespace Business.Alert
                     {
                         maxSeq = seq;
                     }
+                    seq = 1;
                 }
                 datePrev = Convert.ToDateTime(ev.ElementAt(3).Value.ToString());
+            }
+            if (seq > maxSeq)
+            {
+                maxSeq = seq;
             }
 
 

@@ -16,6 +16,9 @@ namespace Business.SystemInfo
 
             List<Dictionary<string, string>> datas = GetBatteryData();
 
+            if (datas.Count == 0 || datas[0].ContainsKey("ERRO"))
+                return datas;
+
             if (datas[0]["BatterySoftwareInstaled"] == "false")
             {
                 Dictionary<string, string> item = new Dictionary<string, string>();
@@ -83,6 +86,10 @@ namespace Business.SystemInfo
                     {
                         flag = true;
                     }
+                }
+                if (properties.Count > 0)
+                {
+                    batteryInfoLists.Add(properties);
                 }
 
                 BatteryBusiness.WorkarroundPathSoftware(batteryInfoLists);

@@ -23,13 +23,13 @@ namespace Business.SystemInfo
                 var dic = new Dictionary<string, string>();
 
                 dic["Name"] = Util.GetValue(mo["Caption"]);
-                dic["Manufacturer"] = Util.GetValue(mo["Caption"]);
+                dic["Manufacturer"] = Util.GetValue(mo["Manufacturer"]);
                 dic["DeviceVersion"] = "";
                 dic["USBVersion"] = "";
                 dic["USBDeviceSpeed"] = "";
-                dic["Driver"] = Util.GetValue(mo["Caption"]);
-                dic["DriverProvider"] = Util.GetValue(mo["Caption"]);
-                dic["DriverVersion"] = Util.GetValue(mo["Caption"]);
+                dic["Driver"] = Util.GetValue(mo["DriverName"]);
+                dic["DriverProvider"] = Util.GetValue(mo["DriverProviderName"]);
+                dic["DriverVersion"] = Util.GetValue(mo["DriverVersion"]);
                 dic["DIV"] = "DIV";
                 
                 d.Add(dic);

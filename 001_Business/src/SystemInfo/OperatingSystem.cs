@@ -84,7 +84,7 @@ namespace Business.SystemInfo
                 foreach (ManagementObject queryObj in managementObjectCollection)
                 {
 
-                    properties["BaseScore"] = Util.GetValue(queryObj["GraphicsScore"]);
+                    properties["BaseScore"] = Util.GetValue(queryObj["WinSPRLevel"]);
                     properties["ProcessorSubscore"] = Util.GetValue(queryObj["CPUScore"]);
                     properties["MemoryRAMSubscore"] = Util.GetValue(queryObj["MemoryScore"]);
                     properties["GraphicsAeroSubscore"] = Util.GetValue(queryObj["GraphicsScore"]);
