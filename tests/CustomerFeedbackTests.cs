@@ -75,7 +75,7 @@ namespace LORRILIA.Tests
             Assert.Matches("^[0-9a-f]{32}$", CustomerFeedbackManager.MachineId);
             Assert.Equal(CustomerFeedbackManager.MachineId, Registry.LocalMachine.OpenSubKey(SettingsKey).GetValue("MachineId"));
 
-            CustomerFeedbackManager.LogEvent(Consumer, new Dictionary<string, string> { { "serverUrl", url }, { "events", "event1" }, { "eVar4", "a" } });
+            CustomerFeedbackManager.LogEvent(Consumer, new Dictionary<string, string> { { "serverUrl", url }, { "events", "event1" }, { "eVar4", "a & b" } });
             CustomerFeedbackManager.LogEvent(Consumer, new Dictionary<string, string> { { "serverUrl", url }, { "events", "event2" } });
             using (var server = new HttpListener())
             {
@@ -86,7 +86,7 @@ namespace LORRILIA.Tests
                 CustomerFeedbackManager.UploadEvents();
                 server.Stop();
 
-                Assert.Equal(new[] { "<request><events>event1</events><eVar4>a</eVar4></request>", "<request><events>event2</events></request>" }, await posted);
+                Assert.Equal(new[] { "<request><events>event1</events><eVar4>a &amp; b</eVar4></request>", "<request><events>event2</events></request>" }, await posted);
             }
             using (var log = new EventLog(Log))
                 Assert.Equal(log.Entries.Cast<EventLogEntry>().Last().TimeGenerated, LastPostDate());

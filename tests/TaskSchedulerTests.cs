@@ -1,3 +1,4 @@
+extern alias UtilLib;
 using System;
 using System.IO;
 using Microsoft.Win32;
@@ -40,6 +41,9 @@ namespace LORRILIA.Tests
             Assert.Equal("False", TaskSchdlr.Task.GetTaskInformation(TaskSchdlr.Task.PATH_FOLDER, HW_SCAN)["Enabled"]);
             Assert.Equal("0", Assert.Single(WMIController.CheckHWScheduleEnabled())["Result"]);
             Assert.Equal("Enum Out of Range", Assert.Throws<Exception>(() => WMIController.CreateHWSchedule("7", "12/11/2026 07:00:00")).Message);
+            // Por reflexão (Lib.InvokeMethod, como o serviço chama), a frequência em texto vira o enum
+            UtilLib::Util.Lib.InvokeMethod("TaskSchdlr", "Task", "CreateHWSchedule", new object[] { "Daily", "12/11/2026 07:00:00" });
+            Assert.Equal("P1D", TaskSchdlr.Task.GetTaskInformation(TaskSchdlr.Task.PATH_FOLDER, HW_SCAN)["Interval"]);
 
             Assert.Equal("True", Assert.Single(WMIController.RemoveHardwareScanTask())["RemoveTask"]);
             Assert.Null(TaskSchdlr.Task.GetTaskInformation(TaskSchdlr.Task.PATH_FOLDER, HW_SCAN));

@@ -16,8 +16,9 @@ namespace Business
         {
             List<Dictionary<string, string>> registers = new List<Dictionary<string, string>>();
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\SecurityCenter2", "SELECT * FROM AntiVirusProduct");
-            foreach (ManagementObject mObject in searcher.Get())
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\SecurityCenter2", "SELECT * FROM AntiVirusProduct");
+            using ManagementObjectCollection collection = searcher.Get();
+            foreach (ManagementObject mObject in collection)
             {
                 Dictionary<string, string> item = new Dictionary<string, string>();
                 int state = Util.GetValueInt(mObject["productState"]);

@@ -31,8 +31,9 @@ namespace Business
         public static List<Dictionary<string, string>> GetAlertsBattery()
         {
             List<Dictionary<string, string>> lstNotWorking = new List<Dictionary<string, string>>();
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT Name, Status FROM Win32_Battery");
-            foreach (ManagementObject mObject in searcher.Get())
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT Name, Status FROM Win32_Battery");
+            using ManagementObjectCollection collection = searcher.Get();
+            foreach (ManagementObject mObject in collection)
             {
                 string status = Util.GetValue(mObject["Status"]);
                 if (status != "OK")
@@ -86,9 +87,10 @@ namespace Business
         private static List<Dictionary<string, string>> ReadBatteries(bool warranty)
         {
             List<Dictionary<string, string>> lstBatteries = new List<Dictionary<string, string>>();
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_Battery");
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT * FROM Win32_Battery");
+            using ManagementObjectCollection collection = searcher.Get();
             int index = 0;
-            foreach (ManagementObject mObject in searcher.Get())
+            foreach (ManagementObject mObject in collection)
             {
                 Dictionary<string, string> battery = new Dictionary<string, string>();
                 decimal design = Util.GetValueDecimal(mObject["DesignCapacity"]);

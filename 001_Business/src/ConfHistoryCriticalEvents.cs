@@ -70,10 +70,11 @@ namespace Business
 
             string sbSelect = "SELECT * FROM Win32_NTLogEvent Where Logfile = 'Application' and (SourceName='Application Error' or SourceName='Windows Error Reporting') ";
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", sbSelect);
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", sbSelect);
+            using ManagementObjectCollection collection = searcher.Get();
 
             bool forcedData = (dataParamI == DateTime.MinValue && dataParamF == DateTime.MinValue);
-            ListDictionaryReturn = CompareListCriticalEvents(searcher.Get(), dataParamI, dataParamF, forcedData);
+            ListDictionaryReturn = CompareListCriticalEvents(collection, dataParamI, dataParamF, forcedData);
 
             return ListDictionaryReturn;
         }

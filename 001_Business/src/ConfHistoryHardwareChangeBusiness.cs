@@ -75,9 +75,10 @@ namespace Business
             Dictionary<string, string> properties = new Dictionary<string, string>();
 
             string wmiCommand = "SELECT DeviceId, Manufacturer,  Status, Description, Name, Service FROM Win32_PnPEntity";
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", wmiCommand);
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", wmiCommand);
+            using ManagementObjectCollection collection = searcher.Get();
             bool forcedData = dataParamI == DateTime.MinValue && dataParamF == DateTime.MinValue;
-            newListLog = CompareListHardwareChange(searcher.Get(), dataParamI, dataParamF, forcedData);
+            newListLog = CompareListHardwareChange(collection, dataParamI, dataParamF, forcedData);
 
             return newListLog;
         }

@@ -70,14 +70,15 @@ namespace Business
 
             string sql = "SELECT Name, Caption, State, StartMode FROM Win32_Service";
 
-            ManagementObjectSearcher searcherWMI = new ManagementObjectSearcher("root\\CIMV2", sql);
+            using ManagementObjectSearcher searcherWMI = new ManagementObjectSearcher("root\\CIMV2", sql);
+            using ManagementObjectCollection collection = searcherWMI.Get();
 
             bool forcedData = false;
             if (dataParamI == DateTime.MinValue && dataParamF == DateTime.MinValue)
             {
                 forcedData = true;
             }
-            ListRes = CompareListInitService(searcherWMI.Get(),dataParamI,dataParamF,forcedData);
+            ListRes = CompareListInitService(collection,dataParamI,dataParamF,forcedData);
             return ListRes;
         }
 

@@ -63,10 +63,11 @@ namespace Business
             List<Dictionary<string, string>> listStartup = new List<Dictionary<string, string>>();
             Dictionary<string, string> dataStartup = new Dictionary<string, string>();
             string selectQuery = "SELECT * FROM Win32_StartupCommand";
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", selectQuery);
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", selectQuery);
+            using ManagementObjectCollection collection = searcher.Get();
 
             bool forcedData = (dataParamI == DateTime.MinValue && dataParamF == DateTime.MinValue);
-            listStartup = CompareListStartup(searcher.Get(), dataParamI, dataParamF, forcedData);
+            listStartup = CompareListStartup(collection, dataParamI, dataParamF, forcedData);
 
             return listStartup;
         }

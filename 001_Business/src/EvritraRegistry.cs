@@ -21,7 +21,7 @@ namespace Business
 
         public static string GetValue(string subKey, string name)
         {
-            RegistryKey key = OpenKey(subKey);
+            using RegistryKey key = OpenKey(subKey);
             return key == null ? string.Empty : System.Convert.ToString(key.GetValue(name));
         }
 

@@ -14,8 +14,8 @@ namespace Business
         {
             StringBuilder wmiSQL = new StringBuilder();
             wmiSQL.Append("SELECT DeviceId FROM Win32_PnPEntity WHERE Name like '%Finger%'");
-            ManagementObjectSearcher searcherWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
-            ManagementObjectCollection moc = searcherWMI.Get();
+            using ManagementObjectSearcher searcherWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
+            using ManagementObjectCollection moc = searcherWMI.Get();
             foreach (ManagementObject mo in moc)
             {
                 return true;
@@ -39,14 +39,14 @@ namespace Business
 
             StringBuilder wmiSQL = new StringBuilder();
             wmiSQL.Append("SELECT Manufacturer, DeviceId, Status, Description, Name FROM Win32_PnPEntity WHERE Status = 'Error' and Name like '%Finger%'");
-            ManagementObjectSearcher searcherWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
-            ManagementObjectCollection moc = searcherWMI.Get();
+            using ManagementObjectSearcher searcherWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
+            using ManagementObjectCollection moc = searcherWMI.Get();
             if (moc.Count == 0)
             {
                 wmiSQL = new StringBuilder();
                 wmiSQL.Append("SELECT * FROM Win32_PnPSignedDriver Where DeviceName like '%Finger%'");
-                ManagementObjectSearcher searcherDriverWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
-                ManagementObjectCollection deviceCollection = searcherDriverWMI.Get();
+                using ManagementObjectSearcher searcherDriverWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
+                using ManagementObjectCollection deviceCollection = searcherDriverWMI.Get();
                 if (deviceCollection.Count > 0)
                 {
                     string driverver = string.Empty;
@@ -244,13 +244,13 @@ namespace Business
 
             StringBuilder wmiSQL = new StringBuilder();
             wmiSQL.Append("SELECT DeviceId, Status, Description, Name FROM Win32_PnPEntity WHERE Name LIKE '%Finger%'");
-            ManagementObjectSearcher searcherWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
-            ManagementObjectCollection wmiList = searcherWMI.Get();
+            using ManagementObjectSearcher searcherWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
+            using ManagementObjectCollection wmiList = searcherWMI.Get();
 
             wmiSQL = new StringBuilder();
             wmiSQL.Append("SELECT * FROM Win32_PnPSignedDriver Where DeviceName like '%Finger%'");
-            ManagementObjectSearcher searcherDriverWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
-            ManagementObjectCollection driverList = searcherDriverWMI.Get();
+            using ManagementObjectSearcher searcherDriverWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
+            using ManagementObjectCollection driverList = searcherDriverWMI.Get();
 
             string driverver = string.Empty;
             foreach (ManagementObject o in driverList)

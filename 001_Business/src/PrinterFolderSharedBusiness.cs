@@ -23,9 +23,10 @@ namespace Business
             StringBuilder sbSelect = new StringBuilder();
             sbSelect.Append("SELECT * FROM Win32_Share WHERE Type = 1");
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", sbSelect.ToString());
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", sbSelect.ToString());
+            using ManagementObjectCollection collection = searcher.Get();
 
-            foreach (ManagementObject Printer in searcher.Get())
+            foreach (ManagementObject Printer in collection)
             {
                 _Dic.Add("Name", Util.GetValue(Printer["Name"]));
                 _Dic.Add("Path", Util.GetValue(Printer["Path"]));
@@ -47,9 +48,10 @@ namespace Business
             StringBuilder sbSelect = new StringBuilder();
             sbSelect.Append("SELECT * FROM Win32_Share WHERE Type = 0 and Name <> 'Print$'");
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", sbSelect.ToString());
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", sbSelect.ToString());
+            using ManagementObjectCollection collection = searcher.Get();
 
-            foreach (ManagementObject Printer in searcher.Get())
+            foreach (ManagementObject Printer in collection)
             {
                 _Dic.Add("Name", Util.GetValue(Printer["Name"]));
                 _Dic.Add("Path", Util.GetValue(Printer["Path"]));
@@ -87,7 +89,7 @@ namespace Business
 
             try
             {
-                Process process = new Process();
+                using Process process = new Process();
                 process.StartInfo.FileName = "rundll32.exe";
                 process.StartInfo.Arguments = @"PRINTUI.DLL,PrintUIEntry /p /n""" + (ShareName ?? string.Empty).Replace("\"", "") + @"""";
                 process.Start();

@@ -73,7 +73,7 @@ namespace Business
             EventRecord last = null;
             try
             {
-                EventLogReader reader = EventQuery.getEvent(channel, query);
+                using EventLogReader reader = EventQuery.getEvent(channel, query);
                 for (EventRecord record = reader.ReadEvent(); record != null; record = reader.ReadEvent())
                 {
                     if (last == null || record.TimeCreated >= last.TimeCreated)

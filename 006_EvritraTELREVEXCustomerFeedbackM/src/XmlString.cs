@@ -93,7 +93,7 @@ namespace Evritra.TELREVEX.CustomerFeedback.Manager
                 {
                     if( ( !string.IsNullOrEmpty( pair.Key ) ) && ( !string.IsNullOrEmpty( pair.Value ) ) )
                     {
-                        writer.WriteElementString( pair.Key, SecurityElement.Escape( pair.Value ) );
+                        writer.WriteElementString( pair.Key, pair.Value );
                     }
                 }
             }

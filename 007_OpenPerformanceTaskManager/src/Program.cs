@@ -54,16 +54,20 @@ namespace OpenPerformanceTaskManager
                     //Wait for the main pane.
                     AutomationElement paneClass = elementTaskManager.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Pane));
                     AutomationElement reorchestratorElement = null;
-                    while (paneClass == null)
+                    i = 20;
+                    while (paneClass == null && (i = i - 1) > 0)
                     {
+                        Thread.Sleep(500);
                         paneClass = elementTaskManager.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Pane));
                     }
 
                     //Same task from paneClass children.
                     AutomationElement paneSimpleView = paneClass.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button));
 
-                    while (paneSimpleView == null)
+                    i = 20;
+                    while (paneSimpleView == null && (i = i - 1) > 0)
                     {
+                        Thread.Sleep(500);
                         paneSimpleView = paneClass.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button));
                     }
 
@@ -82,8 +86,10 @@ namespace OpenPerformanceTaskManager
                     reorchestratorElement = paneNewTaskMgr.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab));
 
 
-                    while (reorchestratorElement == null)
+                    i = 20;
+                    while (reorchestratorElement == null && (i = i - 1) > 0)
                     {
+                        Thread.Sleep(500);
                         reorchestratorElement = paneNewTaskMgr.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab));
                     }
 

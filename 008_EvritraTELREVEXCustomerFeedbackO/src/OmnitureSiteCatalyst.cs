@@ -10,7 +10,7 @@ namespace Evritra.TELREVEX.CustomerFeedback.OmnitureSiteCatalyst
     public class OmnitureSiteCatalyst : ICustomerFeedbackConsumer
     {      
         private const string REQUEST_METHOD = "POST";
-        private const string REQUEST_CONTENT_TYPE = "text/xml; encoding='utf-8'";
+        private const string REQUEST_CONTENT_TYPE = "text/xml; charset=utf-8";
         private const int REQUEST_TIMEOUT = 30000;
         private const string REQUEST_XML_ROOT = "request";
                 

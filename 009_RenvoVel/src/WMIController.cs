@@ -489,11 +489,12 @@ namespace RenvoVel
 
             try
             {
-                ManagementObjectSearcher searcher = 
+                using ManagementObjectSearcher searcher = 
                         new ManagementObjectSearcher(WMI_ROOT_PATH,
                             "SELECT " + SERIAL_NUMBER + ", " + SMBIOS_BIOS_VERSION + " FROM Win32_BIOS");
+                using ManagementObjectCollection collection = searcher.Get();
 
-                foreach (System.Management.ManagementObject mo in searcher.Get())
+                foreach (System.Management.ManagementObject mo in collection)
                 {
                     properties.Add(SERIAL_NUMBER, Util.GetValue(mo[SERIAL_NUMBER]));
                     properties.Add(SMBIOS_BIOS_VERSION, Util.GetValue(mo[SMBIOS_BIOS_VERSION]));
@@ -590,7 +591,7 @@ namespace RenvoVel
 
         }
 
-        public static void CreateSimpleTapXML()
+        public static List<Dictionary<string, string>> CreateSimpleTapXML()
         {
             List<Dictionary<string, string>> results = new List<Dictionary<string, string>>();
             Dictionary<string, string> properties = new Dictionary<string, string>();
@@ -602,7 +603,9 @@ namespace RenvoVel
             catch (Exception er)
             {
                 properties.Add(ERRO, er.Message + " - " + er.StackTrace);
+                results.Add(properties);
             }
+            return results;
 
         }
 
@@ -679,11 +682,12 @@ namespace RenvoVel
             try
             {
 
-                ManagementObjectSearcher searcher =
+                using ManagementObjectSearcher searcher =
                         new ManagementObjectSearcher(WMI_ROOT_PATH,
                             "SELECT Caption,BootVolume,DeviceID,DriveType,FileSystem,FreeSpace,Capacity,Label,SystemVolume FROM Win32_Volume  where SystemVolume='True'");
+                using ManagementObjectCollection collection = searcher.Get();
 
-                foreach (System.Management.ManagementObject mo in searcher.Get())
+                foreach (System.Management.ManagementObject mo in collection)
                 {
                     properties.Add("Caption", Util.GetValue(mo["Caption"]));
                     properties.Add("BootVolume", Util.GetValue(mo["BootVolume"]));
@@ -737,11 +741,12 @@ namespace RenvoVel
             try
             {
 
-                ManagementObjectSearcher searcher =
+                using ManagementObjectSearcher searcher =
                         new ManagementObjectSearcher(WMI_ROOT_PATH,
                             "SELECT BankLabel, Capacity, Manufacturer, MemoryType, Speed FROM Win32_PhysicalMemory");
+                using ManagementObjectCollection collection = searcher.Get();
 
-                foreach (System.Management.ManagementObject mo in searcher.Get())
+                foreach (System.Management.ManagementObject mo in collection)
                 {
                     properties.Add("BankLabel", Util.GetValue(mo["BankLabel"]));
                     properties.Add("Capacity", Util.GetValue(mo["Capacity"])); // (bytes)
@@ -771,11 +776,12 @@ namespace RenvoVel
             try
             {
 
-                ManagementObjectSearcher searcher =
+                using ManagementObjectSearcher searcher =
                         new ManagementObjectSearcher(WMI_ROOT_PATH,
                             "SELECT MaxCapacity, MemoryDevices FROM Win32_PhysicalMemoryArray");
+                using ManagementObjectCollection collection = searcher.Get();
 
-                foreach (System.Management.ManagementObject mo in searcher.Get())
+                foreach (System.Management.ManagementObject mo in collection)
                 {
                     properties.Add("MaxCapacity", Util.GetValue(mo["MaxCapacity"]));
                     properties.Add("MemoryDevices", Util.GetValue(mo["MemoryDevices"]));

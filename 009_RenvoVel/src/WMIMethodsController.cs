@@ -21,9 +21,10 @@ namespace RenvoVel
 
             try
             {
-                ManagementObjectSearcher managementSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT Caption,BootVolume,DeviceID,DriveType,FileSystem,FreeSpace,Capacity,Label,SystemVolume FROM Win32_Volume where SystemVolume='False'");
+                using ManagementObjectSearcher managementSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT Caption,BootVolume,DeviceID,DriveType,FileSystem,FreeSpace,Capacity,Label,SystemVolume FROM Win32_Volume where SystemVolume='False'");
+                using ManagementObjectCollection volumes = managementSearcher.Get();
 
-                foreach (ManagementObject management in managementSearcher.Get())
+                foreach (ManagementObject management in volumes)
                 {
                     dict.Add("Caption", Util.GetValue(management["Caption"]));
                     dict.Add("BootVolume", Util.GetValue(management["BootVolume"]));
@@ -43,7 +44,7 @@ namespace RenvoVel
                     {
                         Dictionary<string, string> defrag = DefragAnalyzer(deviceId)[0];
 
-                        if (defrag["DefragRecommended"] == "False")
+                        if (!defrag.ContainsKey("ERRO") && defrag["DefragRecommended"] == "False")
                         {
                             list.Add(dict);
                         }
@@ -75,8 +76,8 @@ namespace RenvoVel
             try
             {
                 string escapedVolumeId = (VolumeId ?? string.Empty).Replace("\\", "\\\\").Replace("'", "\\'");
-                ManagementObject classInstance = new ManagementObject("root\\CIMV2", "Win32_Volume.DeviceID='" + escapedVolumeId + "'", null);
-                ManagementBaseObject outParams = classInstance.InvokeMethod("DefragAnalysis", null, null);
+                using ManagementObject classInstance = new ManagementObject("root\\CIMV2", "Win32_Volume.DeviceID='" + escapedVolumeId + "'", null);
+                using ManagementBaseObject outParams = classInstance.InvokeMethod("DefragAnalysis", null, null);
 
                 dict.Add("DefragRecommended", Util.GetValue(outParams["DefragRecommended"]));
                 dict.Add("ReturnValue", Util.GetValue(outParams["ReturnValue"]));
@@ -132,9 +133,9 @@ namespace RenvoVel
                 var connOptions = new ConnectionOptions { EnablePrivileges = true };
                 ManagementScope scope = new ManagementScope(@"\\.\root\cimv2", connOptions);
                 ManagementClass classInstance = new ManagementClass(scope, new ManagementPath("Win32_Process"), new ObjectGetOptions());
-                classInstance.InvokeMethod("Create", args);
+                object returnValue = classInstance.InvokeMethod("Create", args);
 
-                dict.Add("Run", "true");
+                dict.Add("Run", Util.GetValue(returnValue) == "0" ? "true" : "false");
 
                 list.Add(dict);
 

@@ -24,7 +24,9 @@ namespace Util
             for (int i = 0; i < args.Length; i++)
                 values[i] = args[i] == null || parameters[i].ParameterType.IsInstanceOfType(args[i])
                     ? args[i]
-                    : Convert.ChangeType(args[i], parameters[i].ParameterType, CultureInfo.InvariantCulture);
+                    : parameters[i].ParameterType.IsEnum
+                        ? Enum.Parse(parameters[i].ParameterType, Convert.ToString(args[i], CultureInfo.InvariantCulture))
+                        : Convert.ChangeType(args[i], parameters[i].ParameterType, CultureInfo.InvariantCulture);
 
             object result;
             try

@@ -2,9 +2,10 @@
    Lê o registro do Mono: HKEY_LOCAL_MACHINE em $MONO_REGISTRY_PATH/LocalMachine (padrão /etc/mono/registry),
    HKEY_CURRENT_USER em ~/.mono/registry/CurrentUser; uma pasta por chave (nome em minúsculas), valores em
    values.xml. KEY_WOW64_32KEY lê HKLM\SOFTWARE\X em SOFTWARE\Wow6432Node\X, como o Windows 64 bits.
-   Os handles são números pequenos (o chamador os declara como int). Compilado em libAdvapi32.so;
+   Os handles têm o tamanho de um ponteiro, como HKEY (KEY_HANDLE + índice, acima de 32 bits). Compilado em libAdvapi32.so;
    libadvapi32.so (a outra grafia do DllImport) só a carrega, para que os handles sejam os mesmos. */
 #include <ctype.h>
+#include <stdint.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -16,10 +17,11 @@
 #define ERROR_NOT_SUPPORTED 50
 #define ERROR_MORE_DATA 234
 #define KEY_WOW64_32KEY 0x200
+#define KEY_HANDLE ((uintptr_t)1 << (sizeof(uintptr_t) * 8 - 2))
 
 static char *keys[256];
 
-long RegOpenKeyExA(unsigned long hive, const char *sub, unsigned opt, int sam, int *result)
+long RegOpenKeyExA(unsigned long hive, const char *sub, unsigned opt, int sam, uintptr_t *result)
 {
     char base[4096], *p;
     const char *env = getenv(hive == 0x80000002u ? "MONO_REGISTRY_PATH" : "HOME");
@@ -48,16 +50,16 @@ long RegOpenKeyExA(unsigned long hive, const char *sub, unsigned opt, int sam, i
     if (i == 256)
         return ERROR_NOT_SUPPORTED;
     keys[i] = strdup(base);
-    *result = i + 1;
+    *result = KEY_HANDLE + i;
     return 0;
 }
 
-long RegCloseKey(int key)
+long RegCloseKey(uintptr_t key)
 {
-    if (key < 1 || key > 256 || !keys[key - 1])
+    if (key < KEY_HANDLE || key - KEY_HANDLE >= 256 || !keys[key - KEY_HANDLE])
         return ERROR_INVALID_HANDLE;
-    free(keys[key - 1]);
-    keys[key - 1] = NULL;
+    free(keys[key - KEY_HANDLE]);
+    keys[key - KEY_HANDLE] = NULL;
     return 0;
 }
 
@@ -80,7 +82,7 @@ static char *unescape(const char *s, const char *end)
     return out;
 }
 
-long RegQueryValueExA(int key, const char *name, void *reserved, unsigned *type, unsigned char *data, unsigned *size)
+long RegQueryValueExA(uintptr_t key, const char *name, void *reserved, unsigned *type, unsigned char *data, unsigned *size)
 {
     char path[4200], *xml, *p, *n, *t, *v = NULL;
     long len, rc = ERROR_FILE_NOT_FOUND;
@@ -88,9 +90,9 @@ long RegQueryValueExA(int key, const char *name, void *reserved, unsigned *type,
     long long num;
     unsigned char *src = NULL;
     FILE *f;
-    if (key < 1 || key > 256 || !keys[key - 1])
+    if (key < KEY_HANDLE || key - KEY_HANDLE >= 256 || !keys[key - KEY_HANDLE])
         return ERROR_INVALID_HANDLE;
-    snprintf(path, sizeof path, "%s/values.xml", keys[key - 1]);
+    snprintf(path, sizeof path, "%s/values.xml", keys[key - KEY_HANDLE]);
     if (!(f = fopen(path, "rb")))
         return ERROR_FILE_NOT_FOUND;
     fseek(f, 0, SEEK_END);

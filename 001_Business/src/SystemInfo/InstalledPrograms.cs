@@ -18,13 +18,13 @@ namespace Business.SystemInfo
 
             foreach (string uninstallKey in UNINSTALL_KEYS)
             {
-                RegistryKey key = RegistryClass.GetRegistry(uninstallKey);
+                using RegistryKey key = RegistryClass.GetRegistry(uninstallKey);
                 if (key == null)
                     continue;
 
                 foreach (string subKeyName in key.GetSubKeyNames())
                 {
-                    RegistryKey program = key.OpenSubKey(subKeyName);
+                    using RegistryKey program = key.OpenSubKey(subKeyName);
                     if (program == null || Util.GetValue(program.GetValue("DisplayName")) == "")
                         continue;
 

@@ -74,10 +74,10 @@ namespace Business.SystemInfo
 
             string query = "SELECT * FROM Win32_PhysicalMemory ";
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", query);
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", query);
 
             double i = 0;
-            ManagementObjectCollection queryCollection = searcher.Get();
+            using ManagementObjectCollection queryCollection = searcher.Get();
             foreach (ManagementObject mObject in queryCollection)
             {
                 i += Util.ConvertBytesToMegabytes(Util.GetValueFloat(mObject["Capacity"]));
@@ -109,8 +109,8 @@ namespace Business.SystemInfo
         {
             string query = "SELECT * FROM Win32_PageFileUsage ";
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", query);
-            ManagementObjectCollection queryCollection = searcher.Get();
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", query);
+            using ManagementObjectCollection queryCollection = searcher.Get();
 
             foreach (ManagementObject mObject in queryCollection)
             {

@@ -123,7 +123,7 @@ namespace Business.SystemInfo
             string automaticUpdates = string.Empty;
 
             string pathAutomaticUpdates = @"Software\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update\";
-            Microsoft.Win32.RegistryKey registryEntriesConf = RegistryClass.GetRegistry(pathAutomaticUpdates);
+            using Microsoft.Win32.RegistryKey registryEntriesConf = RegistryClass.GetRegistry(pathAutomaticUpdates);
 
             if (registryEntriesConf == null || registryEntriesConf.GetValue("AUOptions") == null)
                 return "False";
@@ -157,7 +157,7 @@ namespace Business.SystemInfo
                                 "    </Select>" +
                                 "  </Query>" +
                                 "</QueryList>";
-            System.Diagnostics.Eventing.Reader.EventLogReader eventReader = EventQuery.getEvent(channel, string.Format(xPahtQuery, channel));
+            using System.Diagnostics.Eventing.Reader.EventLogReader eventReader = EventQuery.getEvent(channel, string.Format(xPahtQuery, channel));
             DateTime dateAux = DateTime.MinValue;
             System.Diagnostics.Eventing.Reader.EventRecord eventInstance = eventReader.ReadEvent();
             while (eventInstance != null)

@@ -11,8 +11,8 @@ namespace Business.SystemInfo
             
             string query = "SELECT * FROM Win32_Printer WHERE Caption <> 'Fax'";
 
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", query);
-            ManagementObjectCollection queryCollection = searcher.Get();
+            using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", query);
+            using ManagementObjectCollection queryCollection = searcher.Get();
 
             foreach (ManagementObject mObject in queryCollection)
             {

@@ -13,7 +13,7 @@ namespace Business.SystemInfo
         {
             List<Dictionary<string, string>> registers = new List<Dictionary<string, string>>();
 
-            RegistryKey key = RegistryClass.GetRegistry(START_MENU_INTERNET);
+            using RegistryKey key = RegistryClass.GetRegistry(START_MENU_INTERNET);
             if (key == null)
                 return registers;
 
@@ -21,8 +21,8 @@ namespace Business.SystemInfo
 
             foreach (string subKeyName in key.GetSubKeyNames())
             {
-                RegistryKey browser = key.OpenSubKey(subKeyName);
-                RegistryKey command = browser.OpenSubKey(@"shell\open\command");
+                using RegistryKey browser = key.OpenSubKey(subKeyName);
+                using RegistryKey command = browser.OpenSubKey(@"shell\open\command");
 
                 Dictionary<string, string> item = new Dictionary<string, string>();
                 item["Name"] = Util.GetValue(browser.GetValue(""));
