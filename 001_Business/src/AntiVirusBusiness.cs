@@ -30,6 +30,7 @@ namespace Business
                 item["UpToDate"] = ((state & STATE_OUT_OF_DATE) == 0).ToString();
                 item["DIV"] = "DIV";
                 registers.Add(item);
+                mObject.Dispose();
             }
 
             if (registers.Count == 0)

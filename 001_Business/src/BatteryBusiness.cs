@@ -117,6 +117,7 @@ namespace Business
                 battery["DIV"] = "DIV";
                 lstBatteries.Add(battery);
                 index++;
+                mObject.Dispose();
             }
             return lstBatteries;
         }

@@ -348,6 +348,7 @@ namespace Business
                         Date = Convert.ToDateTime(DateTime.Now, ciDates)
                     };
                     ListRes.Add(isRes);
+                    mob.Dispose();
                 }
             }
             return ListRes;

@@ -35,6 +35,7 @@ namespace Business
                 _List.Add(_Dic);
 
                 _Dic = new Dictionary<string, string>();
+                Printer.Dispose();
             }
 
             return _List;
@@ -60,6 +61,7 @@ namespace Business
                 _List.Add(_Dic);
 
                 _Dic = new Dictionary<string, string>();
+                Printer.Dispose();
             }
 
             return _List;

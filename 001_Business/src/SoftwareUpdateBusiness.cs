@@ -77,7 +77,12 @@ namespace Business
                 for (EventRecord record = reader.ReadEvent(); record != null; record = reader.ReadEvent())
                 {
                     if (last == null || record.TimeCreated >= last.TimeCreated)
+                    {
+                        last?.Dispose();
                         last = record;
+                    }
+                    else
+                        record.Dispose();
                 }
             }
             catch (EventLogException) { }

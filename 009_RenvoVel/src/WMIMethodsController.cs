@@ -51,6 +51,7 @@ namespace RenvoVel
                     }
 
                     dict = new Dictionary<string, string>();
+                    management.Dispose();
                 }
 
                 return list;
