@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml;
-using System.Security;
 
 namespace Evritra.TELREVEX.CustomerFeedback.Manager
 {
