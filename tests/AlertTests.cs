@@ -7,7 +7,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J14: os alertas de AlertController.GetAlert, cada um com o problema no PC de teste e sem ele.
+    // os alertas de AlertController.GetAlert, cada um com o problema no PC de teste e sem ele.
     public class AlertTests
     {
         const string Evritra = @"SOFTWARE\Evritra\", Wow = @"SOFTWARE\WoW6432Node\Evritra\";

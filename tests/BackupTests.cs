@@ -8,7 +8,7 @@ using Xunit;
 
 namespace LORRILIA.Tests
 {
-    // J5: Backup do Windows (agenda no registro, eventos do canal Microsoft-Windows-Backup), Rescue and Recovery,
+    // Backup do Windows (agenda no registro, eventos do canal Microsoft-Windows-Backup), Rescue and Recovery,
     // OneKey Recovery e a mídia de recuperação da Evritra.
     public class BackupTests
     {

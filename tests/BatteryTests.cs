@@ -8,7 +8,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J4: dados das baterias (GetBatteryData32), Power Manager instalado e o caminho do software.
+    // dados das baterias (GetBatteryData32), Power Manager instalado e o caminho do software.
     public class BatteryTests
     {
         const string PwmUi = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\pwmui.exe";

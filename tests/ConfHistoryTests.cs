@@ -9,7 +9,7 @@ using Xunit;
 
 namespace LORRILIA.Tests
 {
-    // J10: histórico de configuração. Cada teste muda o PC entre duas chamadas forçadas e lê o log do mês e do dia.
+    // histórico de configuração. Cada teste muda o PC entre duas chamadas forçadas e lê o log do mês e do dia.
     public class ConfHistoryTests
     {
         static readonly string Day = DateTime.Now.Day.ToString(), Month = DateTime.Now.Month.ToString(), Year = DateTime.Now.Year.ToString();

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace LORRILIA.Tests
 {
-    // L4: log de feedback (EventLog do Mono), envio pelo consumidor OmnitureSiteCatalyst a um servidor HTTP em 127.0.0.1.
+    // log de feedback (EventLog do Mono), envio pelo consumidor OmnitureSiteCatalyst a um servidor HTTP em 127.0.0.1.
     public class CustomerFeedbackTests
     {
         const string Log = "Evritra-Customer Feedback";

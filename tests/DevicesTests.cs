@@ -7,7 +7,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J9: gerenciador de dispositivos (e o seu alerta) e leitor de impressão digital.
+    // gerenciador de dispositivos (e o seu alerta) e leitor de impressão digital.
     public class DevicesTests
     {
         const string Sensor = "Validity Fingerprint Sensor";

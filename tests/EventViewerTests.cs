@@ -8,7 +8,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // L2: EventQuery.getEvent sobre um canal (stand-in: STUB_HOST_DIR/channels) e AddEvent pelo EventLog do Mono.
+    // EventQuery.getEvent sobre um canal (stand-in: STUB_HOST_DIR/channels) e AddEvent pelo EventLog do Mono.
     public class EventViewerTests
     {
         const string Channel = "Lorrilia-Test/Operational";

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace LORRILIA.Tests
 {
-    // J15: o clique vai para o log de feedback (comprimido, em XML) pelo CustomerFeedbackManager.
+    // o clique vai para o log de feedback (comprimido, em XML) pelo CustomerFeedbackManager.
     public class FeedbackTests
     {
         [Fact]

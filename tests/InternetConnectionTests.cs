@@ -4,7 +4,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J18: os adaptadores conectados (Win32_NetworkAdapter, NetConnectionStatus 2) com a sua configuração IP.
+    // os adaptadores conectados (Win32_NetworkAdapter, NetConnectionStatus 2) com a sua configuração IP.
     public class InternetConnectionTests
     {
         static string Adapter(int index, string name, string status)

@@ -7,7 +7,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J1 (memória), J2 (InitValues, GetMaxMemory) e J11 (eventos e alerta de memória).
+    // Memória (informações do sistema), InitValues, GetMaxMemory e os eventos e o alerta de memória.
     public class MemoryTests
     {
         const string Pla = "Microsoft-Windows-Diagnosis-PLA/Operational";   // o nome que o PLA dá ao canal

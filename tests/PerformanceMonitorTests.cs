@@ -8,7 +8,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // L5: alertas de desempenho (stand-in do PLA em STUB_HOST_DIR/pla) e seus eventos no canal do PLA.
+    // alertas de desempenho (stand-in do PLA em STUB_HOST_DIR/pla) e seus eventos no canal do PLA.
     public class PerformanceMonitorTests
     {
         [Fact]

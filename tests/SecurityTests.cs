@@ -8,7 +8,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J7: antivírus (Central de Segurança) e senhas das contas locais, por WMIController e WMIMethodsController.
+    // antivírus (Central de Segurança) e senhas das contas locais, por WMIController e WMIMethodsController.
     public class SecurityTests
     {
         // wmi.xml com as instâncias de root\cimv2 e de root\SecurityCenter2 (AntiVirusProduct declarada, talvez vazia).

@@ -11,7 +11,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // P1–P3, os jobs que passam pelo LorriliaService32 (J1, J4) e o FocusWindow (J16).
+    // O LORRILIAService, os monitores, as chamadas que passam pelo LorriliaService32 (dispositivos de entrada, bateria) e o FocusWindow.
     public class ServiceTests
     {
         // bin/ da raiz: os programas (LORRILIAService.exe, LorriliaService32.exe...) e os stand-ins de stubs/bin.
@@ -53,7 +53,7 @@ namespace LORRILIA.Tests
         const string PwmUi = @"SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths\pwmui.exe";
 
         [Fact]
-        public void P1_ServicePrintsHexRowsErrorsAndTasks()
+        public void ServicePrintsHexRowsErrorsAndTasks()
         {
             var dir = Fresh(Inst("Win32_OperatingSystem", "Caption", "Microsoft Windows 10 Pro", "BuildNumber", "19045"));
             var os = Service("WMI WMIController GetSystemInfoOperatingSystem");

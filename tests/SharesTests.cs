@@ -8,7 +8,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J8: impressoras e pastas compartilhadas, remoção de um compartilhamento e propriedades da impressora.
+    // impressoras e pastas compartilhadas, remoção de um compartilhamento e propriedades da impressora.
     public class SharesTests
     {
         static string Share(string name, string type, string path, string deleteReturn = "0")

@@ -10,7 +10,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J6: Windows Update (chave Auto Update e canal WindowsUpdateClient) e o System Update da Evritra (TVSU).
+    // Windows Update (chave Auto Update e canal WindowsUpdateClient) e o System Update da Evritra (TVSU).
     public class SoftwareUpdateTests
     {
         const string AutoUpdate = @"SOFTWARE\Microsoft\Windows\CurrentVersion\WindowsUpdate\Auto Update";

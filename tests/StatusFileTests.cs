@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LORRILIA.Tests
 {
-    // J16: o arquivo de status lorriliaStatus.xml do front-end, com os nove itens.
+    // o arquivo de status lorriliaStatus.xml do front-end, com os nove itens.
     public class StatusFileTests
     {
         [Fact]

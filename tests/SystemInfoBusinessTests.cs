@@ -9,7 +9,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J1 (em parte): sistema operacional, impressoras, leitor de digital e firewall; J10: pontos de restauração.
+    // Sistema operacional, impressoras, leitor de digital e firewall; pontos de restauração.
     public class SystemInfoBusinessTests
     {
         const string Policy = @"SYSTEM\CurrentControlSet\Services\SharedAccess\Parameters\FirewallPolicy\";

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace LORRILIA.Tests
 {
-    // J12: as tarefas agendadas, por WMIController e pelas suas chamadas a TaskSchdlr.Task.
+    // as tarefas agendadas, por WMIController e pelas suas chamadas a TaskSchdlr.Task.
     public class TaskSchedulerTests
     {
         private const string HW_SCAN = "LORRILIAHardwareScan";

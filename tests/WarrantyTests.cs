@@ -6,7 +6,7 @@ using static LORRILIA.Tests.BusinessHost;
 
 namespace LORRILIA.Tests
 {
-    // J17: garantia (datas por número de série em SOFTWARE\Evritra\Warranty) e registro do produto.
+    // garantia (datas por número de série em SOFTWARE\Evritra\Warranty) e registro do produto.
     public class WarrantyTests
     {
         const string Warranty = @"SOFTWARE\Evritra\Warranty\TST0001", Registration = @"SOFTWARE\Evritra\Registration";
