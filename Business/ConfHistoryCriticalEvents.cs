@@ -29,54 +29,34 @@ namespace Business
 
         public static List<Dictionary<string, string>> GetCriticalEventsDataByDay(string day, string month, string year)
         {
-            List<Dictionary<string, string>> ListDictionaryReturn = new List<Dictionary<string, string>>();
-            Dictionary<string, string> DictReturn = new Dictionary<string, string>();
-
             DateTime DataParamI = new DateTime(Int32.Parse(year), Int32.Parse(month), Int32.Parse(day));
             DateTime DataParamF = DataParamI.AddDays(1);
 
-            ListDictionaryReturn = GetCriticalEventsData(DataParamI, DataParamF);
-
-            return ListDictionaryReturn;
+            return GetCriticalEventsData(DataParamI, DataParamF);
         }
 
         public static List<Dictionary<string, string>> GetCriticalEventsDataByMonth(string month, string year)
         {
-            List<Dictionary<string, string>> ListDictionaryReturn = new List<Dictionary<string, string>>();
-            Dictionary<string, string> DictReturn = new Dictionary<string, string>();
-
             DateTime DataParamI = new DateTime(Int32.Parse(year), Int32.Parse(month), 1);
             DateTime DataParamF = DataParamI.AddMonths(1);
 
-            ListDictionaryReturn = GetCriticalEventsData(DataParamI, DataParamF);
-
-            return ListDictionaryReturn;
+            return GetCriticalEventsData(DataParamI, DataParamF);
         }
 
         public static List<Dictionary<string, string>> GetCriticalEventsData()
         {
-            List<Dictionary<string, string>> ListDictionaryReturn = new List<Dictionary<string, string>>();
-            Dictionary<string, string> DictReturn = new Dictionary<string, string>();
-
-            ListDictionaryReturn = GetCriticalEventsData(DateTime.MinValue, DateTime.MinValue);
-
-            return ListDictionaryReturn;
+            return GetCriticalEventsData(DateTime.MinValue, DateTime.MinValue);
         }
 
         public static List<Dictionary<string, string>> GetCriticalEventsData(DateTime dataParamI, DateTime dataParamF)
         {
-            List<Dictionary<string, string>> ListDictionaryReturn = new List<Dictionary<string, string>>();
-            Dictionary<string, string> DictReturn = new Dictionary<string, string>();
-
             string sbSelect = "SELECT * FROM Win32_NTLogEvent Where Logfile = 'Application' and (SourceName='Application Error' or SourceName='Windows Error Reporting') ";
 
             using ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", sbSelect);
             using ManagementObjectCollection collection = searcher.Get();
 
             bool forcedData = (dataParamI == DateTime.MinValue && dataParamF == DateTime.MinValue);
-            ListDictionaryReturn = CompareListCriticalEvents(collection, dataParamI, dataParamF, forcedData);
-
-            return ListDictionaryReturn;
+            return CompareListCriticalEvents(collection, dataParamI, dataParamF, forcedData);
         }
 
         private static List<Dictionary<string, string>> CompareListCriticalEvents(ManagementObjectCollection managementObjectCollection, DateTime dataParamI, DateTime dataParamF, bool forcedData)
@@ -167,8 +147,7 @@ namespace Business
 
                 XmlNodeReader nodeReader = new XmlNodeReader(xRes.DocumentElement);
                 XmlSerializer serializer = new XmlSerializer(lic.GetType());
-                object obj = serializer.Deserialize(nodeReader);
-                return (List<CriticalEvents>)obj;
+                return (List<CriticalEvents>)serializer.Deserialize(nodeReader);
             }
 
             return lic;
@@ -194,8 +173,7 @@ namespace Business
 
                 XmlNodeReader nodeReader = new XmlNodeReader(xRes.DocumentElement);
                 XmlSerializer serializer = new XmlSerializer(lic.GetType());
-                object obj = serializer.Deserialize(nodeReader);
-                return (List<CriticalEventsLOG>)obj;
+                return (List<CriticalEventsLOG>)serializer.Deserialize(nodeReader);
             }
 
             return lic;
@@ -262,17 +240,17 @@ namespace Business
             List<CriticalEvents> lstRetorno = new List<CriticalEvents>();
             CultureInfo enUS = new CultureInfo("en-US");
 
-            foreach (ManagementObject Computer in managementObjectCollection)
+            foreach (ManagementObject logEvent in managementObjectCollection)
             {
                 try
                 {
-                    data = DateTime.ParseExact(Util.GetValue(Computer["TimeGenerated"]), "yyyyMMddHHmmss.ffffff-000", enUS).ToString();
+                    data = DateTime.ParseExact(Util.GetValue(logEvent["TimeGenerated"]), "yyyyMMddHHmmss.ffffff-000", enUS).ToString();
                     CriticalEvents ce = new CriticalEvents();
-                    ce.Description = Util.GetValue(Computer["Message"]).Replace("\r\n", "{BR}");
+                    ce.Description = Util.GetValue(logEvent["Message"]).Replace("\r\n", "{BR}");
 
                     if (DateTime.TryParse(data, out dataConverted))
                     {
-                        ce.DateEvent = System.Convert.ToDateTime(dataConverted, enUS);
+                        ce.DateEvent = dataConverted;
                     }
                     lstRetorno.Add(ce);
                 }

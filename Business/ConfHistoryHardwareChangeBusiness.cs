@@ -22,16 +22,11 @@ namespace Business
         /// </summary>
         public static List<Dictionary<string, string>> GetProgramHardwareChangeDataByDay(string day, string month, string year)
         {
-            List<Dictionary<string, string>> newListLog = new List<Dictionary<string, string>>();
-            Dictionary<string, string> properties = new Dictionary<string, string>();
-
             DateTime dataParamI = new DateTime(int.Parse(year), int.Parse(month), int.Parse(day));
             DateTime dataParamF = dataParamI.AddDays(1);
 
             //Get last log
-            newListLog = GetProgramHardwareChangeData(dataParamI, dataParamF);
-
-            return newListLog;
+            return GetProgramHardwareChangeData(dataParamI, dataParamF);
         }//GetProgramHardwareChangeDataByDay
 
         /// <summary>
@@ -39,16 +34,11 @@ namespace Business
         /// </summary>
         public static List<Dictionary<string, string>> GetProgramHardwareChangeDataByMonth(string month, string year)
         {
-            List<Dictionary<string, string>> newListLog = new List<Dictionary<string, string>>();
-            Dictionary<string, string> properties = new Dictionary<string, string>();
-
             DateTime dataParamI = new DateTime(int.Parse(year), int.Parse(month), 1);
             DateTime dataParamF = dataParamI.AddMonths(1);
 
             //Get last log
-            newListLog = GetProgramHardwareChangeData(dataParamI, dataParamF);
-
-            return newListLog;
+            return GetProgramHardwareChangeData(dataParamI, dataParamF);
         }//GetProgramHardwareChangeDataByMonth
 
         /// <summary>
@@ -57,12 +47,7 @@ namespace Business
         /// </summary>
         public static List<Dictionary<string, string>> GetProgramHardwareChangeData()
         {
-            List<Dictionary<string, string>> newListLog = new List<Dictionary<string, string>>();
-            Dictionary<string, string> properties = new Dictionary<string, string>();
-
-            newListLog = GetProgramHardwareChangeData(DateTime.MinValue, DateTime.MinValue);
-
-            return newListLog;
+            return GetProgramHardwareChangeData(DateTime.MinValue, DateTime.MinValue);
         }//GetProgramHardwareChangeData
 
         /// <summary>
@@ -71,16 +56,11 @@ namespace Business
         /// <returns></returns>
         private static List<Dictionary<string, string>> GetProgramHardwareChangeData(DateTime dataParamI, DateTime dataParamF)
         {
-            List<Dictionary<string, string>> newListLog = new List<Dictionary<string, string>>();
-            Dictionary<string, string> properties = new Dictionary<string, string>();
-
             string wmiCommand = "SELECT DeviceId, Manufacturer,  Status, Description, Name, Service FROM Win32_PnPEntity";
             using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", wmiCommand);
             using ManagementObjectCollection collection = searcher.Get();
             bool forcedData = dataParamI == DateTime.MinValue && dataParamF == DateTime.MinValue;
-            newListLog = CompareListHardwareChange(collection, dataParamI, dataParamF, forcedData);
-
-            return newListLog;
+            return CompareListHardwareChange(collection, dataParamI, dataParamF, forcedData);
         }
 
 
@@ -161,7 +141,7 @@ namespace Business
                     else
                         log.Command = "None";
 
-                    log.Date = Convert.ToDateTime(DateTime.Now, new System.Globalization.CultureInfo("en-US"));
+                    log.Date = DateTime.Now;
 
 
                     if (!listLOG.Exists(l => l.DeviceId == log.DeviceId && l.Date.ToString("ddMMyyyyHHmmss") == log.Date.ToString("ddMMyyyyHHmmss")) && !ExistPrivatsNames(log.Name))
@@ -259,8 +239,7 @@ namespace Business
 
                 XmlNodeReader reader = new XmlNodeReader(xmldoc.DocumentElement);
                 XmlSerializer s = new XmlSerializer(listAux.GetType());
-                object obj = s.Deserialize(reader);
-                return (List<HardwareChange>)obj;
+                return (List<HardwareChange>)s.Deserialize(reader);
             }
             else
             {
@@ -292,8 +271,7 @@ namespace Business
 
                 XmlNodeReader reader = new XmlNodeReader(xmldoc.DocumentElement);
                 XmlSerializer s = new XmlSerializer(listAux.GetType());
-                object obj = s.Deserialize(reader);
-                return (List<HardwareChangeLOG>)obj;
+                return (List<HardwareChangeLOG>)s.Deserialize(reader);
             }
             else
             {
@@ -376,7 +354,7 @@ namespace Business
                     hardwareChange.Manufacturer = Util.GetValue(queryObj["Manufacturer"]);
                     hardwareChange.Status = Util.GetValue(queryObj["Status"]);
                     hardwareChange.Service = Util.GetValue(queryObj["Service"]);
-                    hardwareChange.Date = Convert.ToDateTime(DateTime.Now, new System.Globalization.CultureInfo("en-US", true));
+                    hardwareChange.Date = DateTime.Now;
 
                     if (hardwareChange.Name != "Null" && hardwareChange.Name != string.Empty)
                         lstHardwareChange.Add(hardwareChange);

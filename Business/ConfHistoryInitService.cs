@@ -13,8 +13,6 @@ namespace Business
     public class ConfHistoryInitServiceBusiness
     {
 
-        static CultureInfo ciDates = new CultureInfo("en-US", true);
-
         #region DiretorioFit
 
         public static string PathSaveFileData
@@ -36,38 +34,23 @@ namespace Business
         #endregion
         public static List<Dictionary<string, string>> GetProgramInitServiceDataByDay(string day,string month,string year)
         {
-            List<Dictionary<string, string>> ListRes = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dicData = new Dictionary<string, string>();
-
             DateTime dataI = new DateTime(int.Parse(year), int.Parse(month), int.Parse(day));
             DateTime dataF = dataI.AddDays(1);
-            ListRes = GetProgramInitServiceData(dataI, dataF);
-            return ListRes;
+            return GetProgramInitServiceData(dataI, dataF);
         }
         public static List<Dictionary<string, string>> GetProgramInitServiceDataByMonth(string month, string year)
         {
-            List<Dictionary<string, string>> ListRes = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dicData = new Dictionary<string, string>();
-
                 DateTime dataI = new DateTime(int.Parse(year), int.Parse(month), 1);
                 DateTime dataF = dataI.AddMonths(1);
-                ListRes = GetProgramInitServiceData(dataI, dataF);
-            return ListRes;
+                return GetProgramInitServiceData(dataI, dataF);
         }
         public static List<Dictionary<string, string>> GetProgramInitServiceData()
         {            
-            List<Dictionary<string, string>> ListRes = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dicData = new Dictionary<string, string>();
-            
-            ListRes = GetProgramInitServiceData(DateTime.MinValue, DateTime.MinValue);
-            return ListRes;
+            return GetProgramInitServiceData(DateTime.MinValue, DateTime.MinValue);
         }
         
         public static List<Dictionary<string, string>> GetProgramInitServiceData(DateTime dataParamI, DateTime dataParamF)
         {
-            List<Dictionary<string, string>> ListRes = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dicData = new Dictionary<string, string>();
-
             string sql = "SELECT Name, Caption, State, StartMode FROM Win32_Service";
 
             using ManagementObjectSearcher searcherWMI = new ManagementObjectSearcher("root\\CIMV2", sql);
@@ -78,8 +61,7 @@ namespace Business
             {
                 forcedData = true;
             }
-            ListRes = CompareListInitService(collection,dataParamI,dataParamF,forcedData);
-            return ListRes;
+            return CompareListInitService(collection,dataParamI,dataParamF,forcedData);
         }
 
         private static List<Dictionary<string, string>> CompareListInitService(ManagementObjectCollection managementObjectCollection,DateTime dataParamI, DateTime dataParamF,bool forcedData)                                                      
@@ -101,16 +83,16 @@ namespace Business
 
                 SaveNewList(lstCurrentInitService, lstLastInitService, DifferencesList);
             }
-            List<InitialServicesLOG> list1 = GetProgramInitService(lstCurrentInitService, lstLastInitService, DifferencesList.ToList<InitialServices>());
+            List<InitialServicesLOG> listLog = GetProgramInitService(lstCurrentInitService, lstLastInitService, DifferencesList.ToList<InitialServices>());
 
-            SaveListLog(list1);
+            SaveListLog(listLog);
 
             if (!forcedData)
             {
-                list1 = list1.Where(o => o.Date >= dataParamI && o.Date < dataParamF).ToList<InitialServicesLOG>();
+                listLog = listLog.Where(o => o.Date >= dataParamI && o.Date < dataParamF).ToList<InitialServicesLOG>();
             }
 
-            return ProcessLOG(list1);
+            return ProcessLOG(listLog);
 
 
             
@@ -172,7 +154,7 @@ namespace Business
                     {
                         log.Command = "None";
                     }
-                    log.Date = Convert.ToDateTime(DateTime.Now, ciDates);
+                    log.Date = DateTime.Now;
 
                     if (list.Exists(l => l.Name == log.Name
                         && l.Command == log.Command
@@ -225,10 +207,7 @@ namespace Business
 
 
                 XmlSerializer ser = new XmlSerializer(lstResult.GetType());
-                Object obj = ser.Deserialize(reader);
-
-
-                return (List<InitialServices>)obj;
+                return (List<InitialServices>)ser.Deserialize(reader);
             }
             return lstResult;
         }
@@ -254,8 +233,7 @@ namespace Business
 
 
                 XmlSerializer ser = new XmlSerializer(lstResult.GetType());
-                Object obj = ser.Deserialize(reader);
-                return (List<InitialServicesLOG>)obj;
+                return (List<InitialServicesLOG>)ser.Deserialize(reader);
             }
             return lstResult;
         }
@@ -345,7 +323,7 @@ namespace Business
                         Description = Util.GetValue(mob["Caption"]),
                         Command = Util.GetValue(mob["StartMode"]),
                         State = Util.GetValue(mob["State"]),
-                        Date = Convert.ToDateTime(DateTime.Now, ciDates)
+                        Date = DateTime.Now
                     };
                     ListRes.Add(isRes);
                     mob.Dispose();

@@ -101,7 +101,7 @@ namespace Business
                     else
                         log.Command = "Remove";
 
-                    log.Date = Convert.ToDateTime(DateTime.Now, new System.Globalization.CultureInfo("en-US"));
+                    log.Date = DateTime.Now;
 
                     if (!listLog.Exists(l => l.Name == log.Name && l.Command == log.Command && l.Date.ToString("ddMMyyyyHHmm") == log.Date.ToString("ddMMyyyyHHmm")))
                         listLog.Add(log);
@@ -179,7 +179,7 @@ namespace Business
                 software.Name = program["Name"];
                 software.Version = program["Version"];
                 software.Publisher = program["Publisher"];
-                software.Date = Convert.ToDateTime(DateTime.Today, new System.Globalization.CultureInfo("en-US"));
+                software.Date = DateTime.Today;
                 listSoftware.Add(software);
             }
             return listSoftware;

@@ -30,46 +30,33 @@ namespace Business
 
         public static List<Dictionary<string, string>> GetProgramStartupDataByDay(string day, string month, string year)
         {
-            List<Dictionary<string, string>> listStartup = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dataStartup = new Dictionary<string, string>();
             DateTime dataParamI = new DateTime(int.Parse(year), int.Parse(month), int.Parse(day));
             DateTime dataParamF = dataParamI.AddDays(1);
 
-            listStartup = GetProgramStartupData(dataParamI, dataParamF);
-            return listStartup;
+            return GetProgramStartupData(dataParamI, dataParamF);
         }
 
         public static List<Dictionary<string, string>> GetProgramStartupDataByMonth(string month, string year)
         {
-            List<Dictionary<string, string>> listStartup = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dataStartup = new Dictionary<string, string>();
             DateTime dataParamI = new DateTime(int.Parse(year), int.Parse(month), 1);
             DateTime dataParamF = dataParamI.AddMonths(1);
 
-            listStartup = GetProgramStartupData(dataParamI, dataParamF);
-            return listStartup;
+            return GetProgramStartupData(dataParamI, dataParamF);
         }
 
         public static List<Dictionary<string, string>> GetProgramStartupData()
         {
-            List<Dictionary<string, string>> listStartup = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dataStartup = new Dictionary<string, string>();
-            listStartup = GetProgramStartupData(DateTime.MinValue, DateTime.MinValue);
-            return listStartup;
+            return GetProgramStartupData(DateTime.MinValue, DateTime.MinValue);
         }
 
         private static List<Dictionary<string, string>> GetProgramStartupData(DateTime dataParamI, DateTime dataParamF)
         {
-            List<Dictionary<string, string>> listStartup = new List<Dictionary<string, string>>();
-            Dictionary<string, string> dataStartup = new Dictionary<string, string>();
             string selectQuery = "SELECT * FROM Win32_StartupCommand";
             using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", selectQuery);
             using ManagementObjectCollection collection = searcher.Get();
 
             bool forcedData = (dataParamI == DateTime.MinValue && dataParamF == DateTime.MinValue);
-            listStartup = CompareListStartup(collection, dataParamI, dataParamF, forcedData);
-
-            return listStartup;
+            return CompareListStartup(collection, dataParamI, dataParamF, forcedData);
         }
 
         private static List<Dictionary<string, string>> CompareListStartup(ManagementObjectCollection managementObjectCollection, DateTime dataParamI, DateTime dataParamF, bool forcedData)
@@ -81,7 +68,6 @@ namespace Business
 
             if (forcedData)
             {
-                lstCurrentStartup = new List<Startup>();
                 lstCurrentStartup = (from o in GetListStartCurrent(managementObjectCollection) orderby o.Name select o).ToList();
                 lstLastStartup = (from o in GetListStartLast() orderby o.Name select o).ToList();
                 listDiff = ((from x in lstCurrentStartup where (!lstLastStartup.Any(x1 => x1.Command == x.Command)) select x).Union(from x in lstLastStartup where (!lstCurrentStartup.Any(x1 => x1.Command == x.Command)) select x)).ToList();
@@ -125,7 +111,7 @@ namespace Business
                         logItem.Command = "None";
                     }
 
-                    logItem.Date = Convert.ToDateTime(DateTime.Now, new System.Globalization.CultureInfo("en-US"));
+                    logItem.Date = DateTime.Now;
 
                     if (!listStartupLOG.Exists(l => l.Name == logItem.Name && l.Command == logItem.Command && l.Date.ToString("ddMMyyyyHHmm") == logItem.Date.ToString("ddMMyyyyHHmm")))
                     {
@@ -170,8 +156,7 @@ namespace Business
                 doc.Load(fi.FullName);
                 XmlNodeReader nodeReader = new XmlNodeReader(doc.DocumentElement);
                 XmlSerializer serializer = new XmlSerializer(lst.GetType());
-                var o = serializer.Deserialize(nodeReader);
-                return (List<Startup>)o;
+                return (List<Startup>)serializer.Deserialize(nodeReader);
             }
             return lst;
         }
@@ -191,8 +176,7 @@ namespace Business
                 doc.Load(fi.FullName);
                 XmlNodeReader nodeReader = new XmlNodeReader(doc.DocumentElement);
                 XmlSerializer serializer = new XmlSerializer(lst.GetType());
-                var o = serializer.Deserialize(nodeReader);
-                return (List<StartupLOG>)o;
+                return (List<StartupLOG>)serializer.Deserialize(nodeReader);
             }
             return lst;
         }
@@ -256,7 +240,7 @@ namespace Business
                         Name = Util.GetValue(obj["Name"]),
                         Description = Util.GetValue(obj["Description"]),
                         Command = Util.GetValue(obj["Command"]),
-                        Date = Convert.ToDateTime(DateTime.Today, new System.Globalization.CultureInfo("en-US"))
+                        Date = DateTime.Today
                     };
 
                     listStartup.Add(dataStartup);

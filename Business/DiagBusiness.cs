@@ -95,11 +95,11 @@ namespace Business
 
 
                     separatingStrings = new string[] { "\r\n" };
-                    string[] arrlines = line.Split(separatingStrings, StringSplitOptions.RemoveEmptyEntries);
-                    if (arrlines != null && arrlines.Length > 0)
+                    string[] deviceLines = line.Split(separatingStrings, StringSplitOptions.RemoveEmptyEntries);
+                    if (deviceLines != null && deviceLines.Length > 0)
                     {
-                        device.Id = arrlines[0];
-                        foreach(string lin in arrlines)
+                        device.Id = deviceLines[0];
+                        foreach(string lin in deviceLines)
                         {
                             if (lin.ToUpper().Contains(TOKEN_DISPLAY_NAME))
                             {
@@ -239,8 +239,7 @@ namespace Business
                 }
                 else if (proc.Contains(LORRILIA_UPDATE_STATUS_ARGS) || proc.Contains(LORRILIA_REBOOT_COUNT_ARGS) || proc.Contains(LORRILIA_CAN_UPDATE_ARGS))
                 {
-                    Process[] pc = null;
-                    pc = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(LORRILIA_APPLICATION_ID));
+                    Process[] pc = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(LORRILIA_APPLICATION_ID));
 
                     if (pc != null && pc.Length > 0)
                     {
@@ -255,26 +254,22 @@ namespace Business
 
         private string GetCLIPath()
         {
-            String cliName = string.Empty;
             Boolean is64 = InitialValuesBusiness.Is64BitOperatingSystem;
 
-            cliName = GetLORRILIAPath();
-            cliName = Path.Combine(cliName, "App\\ldiag\\" + ((is64) ? "x64" : "x86") + "\\cli.exe");
-
-            return cliName;
+            return Path.Combine(GetLORRILIAPath(), "App\\ldiag\\" + ((is64) ? "x64" : "x86") + "\\cli.exe");
         }
 
         private string GetLORRILIAPath()
         {
-            String cliPath = string.Empty;
+            String lorriliaPath = string.Empty;
 
             var subKeyName = LORRILIA_REG_KEY_PATH;
-            cliPath = RegistryClass64.GetRegKey64(RegistryClass64.HKEY_LOCAL_MACHINE, subKeyName, "Path");
-            if (cliPath == "" || cliPath == null)
+            lorriliaPath = RegistryClass64.GetRegKey64(RegistryClass64.HKEY_LOCAL_MACHINE, subKeyName, "Path");
+            if (lorriliaPath == "" || lorriliaPath == null)
             {
-                cliPath = RegistryClass64.GetRegKey32(RegistryClass64.HKEY_LOCAL_MACHINE, subKeyName, "Path");
+                lorriliaPath = RegistryClass64.GetRegKey32(RegistryClass64.HKEY_LOCAL_MACHINE, subKeyName, "Path");
             }
-            return cliPath;
+            return lorriliaPath;
         }
 
     }

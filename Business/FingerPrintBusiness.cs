@@ -32,7 +32,7 @@ namespace Business
         {
             Dictionary<string, string> SoftwareInstaled = FingerPrintBusiness.TestSoftwareInstall();
 
-            bool isSoftInstaled = ((SoftwareInstaled["isSoftwareInstall"].ToUpper() == "TRUE") ? true : false);
+            bool isSoftInstaled = SoftwareInstaled["isSoftwareInstall"].ToUpper() == "TRUE";
             List<Dictionary<string, string>> lisFingerPrint = new List<Dictionary<string, string>>();
             Dictionary<string, string> fingerPrint = new Dictionary<string, string>();
             string status = "Status";
@@ -49,13 +49,13 @@ namespace Business
                 using ManagementObjectCollection deviceCollection = searcherDriverWMI.Get();
                 if (deviceCollection.Count > 0)
                 {
-                    string driverver = string.Empty;
+                    string deviceClass = string.Empty;
                     foreach (ManagementObject o in deviceCollection)
                     {
-                        driverver = string.Empty;
+                        deviceClass = string.Empty;
 
                         if (o["DeviceClass"] != null)
-                            driverver = Util.GetValue(o["DeviceClass"]) ;
+                            deviceClass = Util.GetValue(o["DeviceClass"]) ;
                         if (o["DeviceName"] != null)
                             fingerPrint.Add("Name", Util.GetValue(o["DeviceName"]));
                         else
@@ -64,7 +64,7 @@ namespace Business
                             fingerPrint.Add("Description", Util.GetValue(o["Description"]));
                         else
                             fingerPrint.Add("Description", string.Empty);
-                        if (!string.IsNullOrEmpty(driverver))
+                        if (!string.IsNullOrEmpty(deviceClass))
                         {
                             fingerPrint.Add(status, "OK");
                         }
@@ -252,10 +252,10 @@ namespace Business
             using ManagementObjectSearcher searcherDriverWMI = new ManagementObjectSearcher("root\\CIMV2", wmiSQL.ToString());
             using ManagementObjectCollection driverList = searcherDriverWMI.Get();
 
-            string driverver = string.Empty;
+            string deviceClass = string.Empty;
             foreach (ManagementObject o in driverList)
             {
-                driverver = Util.GetValue(o["DeviceClass"]);
+                deviceClass = Util.GetValue(o["DeviceClass"]);
             }
 
             if (wmiList.Count > 0)
@@ -264,7 +264,7 @@ namespace Business
                 {
                     string Status = Util.GetValue(o["Status"]);
 
-                    if (string.IsNullOrEmpty(driverver))
+                    if (string.IsNullOrEmpty(deviceClass))
                     {
                         fingerPrint.Add("Type", "CRITICAL");
                         fingerPrint.Add("DeviceName", Util.GetValue(o["Name"]));

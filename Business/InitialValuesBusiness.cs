@@ -43,7 +43,7 @@ namespace Business
         }
 
         // Capacidade máxima de memória da placa (KB), no formato "MaxMemoryCapacity:<KB>" que GetMaxMemory lê.
-        public static string RunCmd3()
+        public static string GetMaxMemoryCapacity()
         {
             long maxCapacity = 0;
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", "SELECT MaxCapacity FROM Win32_PhysicalMemoryArray");

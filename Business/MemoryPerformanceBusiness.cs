@@ -97,11 +97,11 @@ namespace Business
                     eventId = "@ProcessID=0";
                 }
 
-                foreach (var item2 in result)
+                foreach (var eventRecord in result)
                 {
                     if (qtd <= 20)
                     {
-                        eventId += (eventId.Length > 0 ? " or " : "") + "@ProcessID=" + item2["Process ID"];
+                        eventId += (eventId.Length > 0 ? " or " : "") + "@ProcessID=" + eventRecord["Process ID"];
                     }
                     qtd = qtd + 1;
                 }                
@@ -116,35 +116,35 @@ namespace Business
         public static List<Dictionary<string, string>> GetMaxMemory()
         {
 
-            var h = new List<Dictionary<string, string>>();
-            var d = new Dictionary<string, string>();
+            var result = new List<Dictionary<string, string>>();
+            var properties = new Dictionary<string, string>();
    
             try
             {
                 
-                var commandOutput = InitialValuesBusiness.RunCmd3();
+                var commandOutput = InitialValuesBusiness.GetMaxMemoryCapacity();
                 string[] sArrayLines = commandOutput.Split(new char[] { '\n', '\r' });
 
                 foreach (var item in sArrayLines)
                 {
-                    var lineValue = item.ToString().Split(new char[] { ':' }, 2);
+                    var lineValue = item.Split(new char[] { ':' }, 2);
                     if (lineValue[0].Replace("\r", "").Length > 0 && lineValue[0] == "MaxMemoryCapacity")
                     {
                        var memoryCapacity = Convert.ToInt64(lineValue[1].Replace("\r", "").Replace(":", ""));
-                       d["MaxCapacity"] = ((Int64)(memoryCapacity*1024)).ToString();                       
+                       properties["MaxCapacity"] = (memoryCapacity * 1024).ToString();                       
                     }
                 }
 
-                d.Add("DIV", "DIV");
+                properties.Add("DIV", "DIV");
 
-                h.Add(d);
-                return h;
+                result.Add(properties);
+                return result;
             }
             catch (Exception ex)
             {
-                d.Add("ERRO", ex.Message + " - " + ex.StackTrace);                
-                h.Add(d);
-                return h;
+                properties.Add("ERRO", ex.Message + " - " + ex.StackTrace);                
+                result.Add(properties);
+                return result;
             }
         }
 

@@ -26,16 +26,16 @@ namespace Business
             using ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", sbSelect.ToString());
             using ManagementObjectCollection collection = searcher.Get();
 
-            foreach (ManagementObject Printer in collection)
+            foreach (ManagementObject share in collection)
             {
-                _Dic.Add("Name", Util.GetValue(Printer["Name"]));
-                _Dic.Add("Path", Util.GetValue(Printer["Path"]));
-                _Dic.Add("Description", Util.GetValue(Printer["Description"]));
+                _Dic.Add("Name", Util.GetValue(share["Name"]));
+                _Dic.Add("Path", Util.GetValue(share["Path"]));
+                _Dic.Add("Description", Util.GetValue(share["Description"]));
                 _Dic.Add("DIV", "DIV");
                 _List.Add(_Dic);
 
                 _Dic = new Dictionary<string, string>();
-                Printer.Dispose();
+                share.Dispose();
             }
 
             return _List;
@@ -52,16 +52,16 @@ namespace Business
             using ManagementObjectSearcher searcher = new ManagementObjectSearcher("root\\CIMV2", sbSelect.ToString());
             using ManagementObjectCollection collection = searcher.Get();
 
-            foreach (ManagementObject Printer in collection)
+            foreach (ManagementObject share in collection)
             {
-                _Dic.Add("Name", Util.GetValue(Printer["Name"]));
-                _Dic.Add("Path", Util.GetValue(Printer["Path"]));
-                _Dic.Add("Description", Util.GetValue(Printer["Description"]));
+                _Dic.Add("Name", Util.GetValue(share["Name"]));
+                _Dic.Add("Path", Util.GetValue(share["Path"]));
+                _Dic.Add("Description", Util.GetValue(share["Description"]));
                 _Dic.Add("DIV", "DIV");
                 _List.Add(_Dic);
 
                 _Dic = new Dictionary<string, string>();
-                Printer.Dispose();
+                share.Dispose();
             }
 
             return _List;
@@ -73,10 +73,10 @@ namespace Business
             Dictionary<string, string> _Dic = new Dictionary<string, string>();
 
             string escapedName = (ShareName ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"");
-            ManagementObject oApplication = new ManagementObject("root\\CIMV2", "Win32_Share.Name=\"" + escapedName + "\"", null);
+            ManagementObject share = new ManagementObject("root\\CIMV2", "Win32_Share.Name=\"" + escapedName + "\"", null);
             ManagementBaseObject oRetMethod;
 
-            oRetMethod = oApplication.InvokeMethod("Delete", null, null);
+            oRetMethod = share.InvokeMethod("Delete", null, null);
 
             _Dic.Add("ReturnValue", Util.GetValue(oRetMethod["ReturnValue"]));
             _Dic.Add("DIV", "DIV");

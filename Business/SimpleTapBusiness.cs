@@ -56,11 +56,11 @@ namespace Business
         /// <param name="status"></param>
         private static void CreateNode(String id, String label, String status)
         {
-            XmlElement xmlElement1 = xmlDocument.CreateElement("item");
-            xmlElement1.SetAttribute("id", id);
-            xmlElement1.SetAttribute("label", label);
-            xmlElement1.SetAttribute("status", status);
-            itemElement.AppendChild(xmlElement1);
+            XmlElement item = xmlDocument.CreateElement("item");
+            item.SetAttribute("id", id);
+            item.SetAttribute("label", label);
+            item.SetAttribute("status", status);
+            itemElement.AppendChild(item);
             xmlDocument.AppendChild(itemElement);
         }
 

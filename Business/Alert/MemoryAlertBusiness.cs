@@ -22,10 +22,9 @@ namespace Business.Alert
             eventsAlert = MemoryPerformanceBusiness.GetEventAlertsMemory();
             foreach (Dictionary<string, string> ev in eventsAlert)
             {
-                datePrev = datePrev.AddSeconds(15);
-                var itemValue = ev.ElementAt(3);
-                dt = Convert.ToDateTime(itemValue.Value.ToString()) - datePrev;
-                if (dt.TotalSeconds <= 15)
+                datePrev = datePrev.AddSeconds(MemoryPerformanceBusiness.SampleIntervalAlert);
+                dt = Convert.ToDateTime(ev.ElementAt(3).Value) - datePrev;
+                if (dt.TotalSeconds <= MemoryPerformanceBusiness.SampleIntervalAlert)
                 {
                     seq += 1;
                 }
@@ -37,7 +36,7 @@ namespace Business.Alert
                     }
                     seq = 1;
                 }
-                datePrev = Convert.ToDateTime(ev.ElementAt(3).Value.ToString());
+                datePrev = Convert.ToDateTime(ev.ElementAt(3).Value);
             }
             if (seq > maxSeq)
             {

@@ -65,12 +65,10 @@ namespace Business.SystemInfo
                 char[] cfSplitter = { ':' };
                 string[] lines = retorno.Split(splitter);
                 string[] lineSplit;
-                bool flag = false;
-
-                flag = true;
+                bool flag = true;
                 for (int i = 0; i < lines.Length; i++)
                 {
-                    lineSplit = lines[i].ToString().Split(cfSplitter, 2);
+                    lineSplit = lines[i].Split(cfSplitter, 2);
 
                     if(lineSplit[0] == "DIV")
                     {

@@ -10,34 +10,34 @@ namespace Business.SystemInfo
         {        
 
             //--------- Coleta os dados da impressão digital-------------->
-            var d = new List<Dictionary<string, string>>();
+            var registers = new List<Dictionary<string, string>>();
 
-            string q = "SELECT * FROM Win32_PnPSignedDriver Where DeviceName like '%Finger%'";
+            string query = "SELECT * FROM Win32_PnPSignedDriver Where DeviceName like '%Finger%'";
             
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", q);
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", query);
 
             ManagementObjectCollection queryCollection = searcher.Get();
 
             foreach (ManagementObject mo in queryCollection)
             {
-                var dic = new Dictionary<string, string>();
+                var item = new Dictionary<string, string>();
 
-                dic["Name"] = Util.GetValue(mo["Caption"]);
-                dic["Manufacturer"] = Util.GetValue(mo["Manufacturer"]);
-                dic["DeviceVersion"] = "";
-                dic["USBVersion"] = "";
-                dic["USBDeviceSpeed"] = "";
-                dic["Driver"] = Util.GetValue(mo["DriverName"]);
-                dic["DriverProvider"] = Util.GetValue(mo["DriverProviderName"]);
-                dic["DriverVersion"] = Util.GetValue(mo["DriverVersion"]);
-                dic["DIV"] = "DIV";
+                item["Name"] = Util.GetValue(mo["Caption"]);
+                item["Manufacturer"] = Util.GetValue(mo["Manufacturer"]);
+                item["DeviceVersion"] = "";
+                item["USBVersion"] = "";
+                item["USBDeviceSpeed"] = "";
+                item["Driver"] = Util.GetValue(mo["DriverName"]);
+                item["DriverProvider"] = Util.GetValue(mo["DriverProviderName"]);
+                item["DriverVersion"] = Util.GetValue(mo["DriverVersion"]);
+                item["DIV"] = "DIV";
                 
-                d.Add(dic);
+                registers.Add(item);
             }
 
             //---------<!-- Coleta os dados da impressão digital--------------
 
-            return d;
+            return registers;
         }
     }
 }

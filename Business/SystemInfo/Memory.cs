@@ -63,24 +63,24 @@ namespace Business.SystemInfo
         public static List<Dictionary<string, string>> GetMemory()
         {
             List<Dictionary<string, string>> registers = new List<Dictionary<string, string>>();
-            long availableMemory = long.Parse(MemoryPerformanceBusiness.GetMaxMemory()[0]["MaxCapacity"].ToString());
+            long maxSupportedMemory = long.Parse(MemoryPerformanceBusiness.GetMaxMemory()[0]["MaxCapacity"]);
 
-            availableMemory /= 1024;
+            maxSupportedMemory /= 1024;
         
             if (!InitialValuesBusiness.Is64BitOperatingSystem)
             {
-                availableMemory = 4194304;
+                maxSupportedMemory = 4194304;
             }
 
             string query = "SELECT * FROM Win32_PhysicalMemory ";
 
             using ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"root\CIMV2", query);
 
-            double i = 0;
+            double totalMemory = 0;
             using ManagementObjectCollection queryCollection = searcher.Get();
             foreach (ManagementObject mObject in queryCollection)
             {
-                i += Util.ConvertBytesToMegabytes(Util.GetValueFloat(mObject["Capacity"]));
+                totalMemory += Util.ConvertBytesToMegabytes(Util.GetValueFloat(mObject["Capacity"]));
             }
 
             foreach (ManagementObject mObject in queryCollection)
@@ -88,8 +88,8 @@ namespace Business.SystemInfo
                 Dictionary<string, string> item = new Dictionary<string, string>();
                 string typeMemory = ((FormFactor)int.Parse(Util.GetValue(mObject["FormFactor"]))).ToString() + " - " + ((TypeMemory)int.Parse(Util.GetValue(mObject["MemoryType"]))).ToString().Replace("_", " ");
                 item["Name"] = Util.GetValueFloat(mObject["Capacity"]) / 1048576 + " MB " + typeMemory;
-                item["TotalPhysicalMemory"] = (i / 1024.0).ToString("n2") + " GB";
-                item["MaximumSupportedMemory"] = (Util.ConvertBytesToMegabytes(availableMemory)).ToString("n2") + " GB";
+                item["TotalPhysicalMemory"] = (totalMemory / 1024.0).ToString("n2") + " GB";
+                item["MaximumSupportedMemory"] = (Util.ConvertBytesToMegabytes(maxSupportedMemory)).ToString("n2") + " GB";
                 GetPageFile(item);
                 item["Source"] = Util.GetValue(mObject["DeviceLocator"]);
                 item["MemorySize"] = Util.GetValue(mObject["Capacity"]);
