@@ -181,27 +181,26 @@ namespace RenvoVel
 
             try
             {
-                string teste = Util.RunCmd32("WMI WMIController ", "GetSystemInfoInputDevices32");
+                string saida = Util.RunCmd32("WMI WMIController ", "GetSystemInfoInputDevices32");
 
                 char[] delimitador = { '\n', '\r' };
-                char[] delimitadorUs = { ':' };
-                string[] linhas = teste.Split(delimitador);
-                string[] rows;
+                char[] delimitadorCampos = { ':' };
+                string[] linhas = saida.Split(delimitador);
+                string[] campos;
 
-                Boolean primeiro = false;
-                primeiro = true;
+                Boolean primeiro = true;
                 for (int z = 0; z < linhas.Length; z++)
                 {
-                    rows = linhas[z].ToString().Split(delimitadorUs, 2);
-                    if (rows[0] == "DIV")
+                    campos = linhas[z].Split(delimitadorCampos, 2);
+                    if (campos[0] == "DIV")
                     {
                         properties.Add("DIV", "DIV");
                         results.Add(properties);
                         properties = new Dictionary<string, string>();
                     }
-                    else if (primeiro && rows[0].Replace("\r", "").Length > 0)
+                    else if (primeiro && campos[0].Replace("\r", "").Length > 0)
                     {
-                        properties.Add(rows[0], (rows[1].Replace("\r", "").Replace(":", ""))??"");
+                        properties.Add(campos[0], campos[1].Replace("\r", "").Replace(":", ""));
                     }
                     if (linhas[z].IndexOf("GetSystemInfoInputDevices32") >= 0)
                     {
@@ -635,17 +634,16 @@ namespace RenvoVel
         public static List<Dictionary<string, string>> GetDiskDrives()
         {
 
-            List<Dictionary<string, string>> Result = GetDiskDrives_Diag();
+            List<Dictionary<string, string>> diagDisks = GetDiskDrives_Diag();
             List<DiskDiag> diskDiags = new List<DiskDiag>();
 
             if (!WindowWrapperClass.NativeMethods.WaitProcess(LDIAG_PROCESS_NAME) && !WindowWrapperClass.NativeMethods.WaitProcess(LDIAG_PROCESS_NAME))
             {
-                foreach (Dictionary<string, string> row in Result)
+                foreach (Dictionary<string, string> row in diagDisks)
                 {
                     DiskDiag diskDiag = new DiskDiag();
-                    var property = row;
 
-                    foreach (KeyValuePair<string, string> keyValuePair in property)
+                    foreach (KeyValuePair<string, string> keyValuePair in row)
                     {
                         if (keyValuePair.Key == INDEX)
                             diskDiag.Index = keyValuePair.Value;
@@ -693,7 +691,7 @@ namespace RenvoVel
                     properties.Add("BootVolume", Util.GetValue(mo["BootVolume"]));
                     properties.Add("DeviceID", Business.HardDriveBusiness.GetDeviceID(Util.GetValue(mo["Caption"]), Util.GetValue(mo["DeviceID"])));
                     properties.Add("DriveType", Util.GetValue(mo["DriveType"]));
-                    properties.Add("FileSystem", Util.GetValue(Util.GetValue(mo["FileSystem"])));
+                    properties.Add("FileSystem", Util.GetValue(mo["FileSystem"]));
                     properties.Add("FreeSpace", Util.GetValue(mo["FreeSpace"]));
                     properties.Add("Capacity", Util.GetValue(mo["Capacity"]));
                     properties.Add("Label", Util.GetValue(mo["Label"]));
@@ -752,7 +750,7 @@ namespace RenvoVel
                     properties.Add("Capacity", Util.GetValue(mo["Capacity"])); // (bytes)
                     properties.Add("Manufacturer", Util.GetValue(mo["Manufacturer"]));
                     properties.Add("MemoryType", Util.GetValue(mo["MemoryType"]));
-                    properties.Add("Speed", Util.GetValue(Util.GetValue(mo["Speed"])));
+                    properties.Add("Speed", Util.GetValue(mo["Speed"]));
                     properties.Add(DIV, DIV);
                     results.Add(properties);
                     properties = new Dictionary<string, string>();
@@ -933,27 +931,26 @@ namespace RenvoVel
 
                 else
                 {
-                    string teste = Util.RunCmd32("WMI WMIController ", "GetBatteryData32");
+                    string saida = Util.RunCmd32("WMI WMIController ", "GetBatteryData32");
 
                     char[] delimitador = { '\n','\r' };
-                    char[] delimitadorUs = { ':' };
-                    string[] linhas = teste.Split(delimitador);
-                    string[] rows;
+                    char[] delimitadorCampos = { ':' };
+                    string[] linhas = saida.Split(delimitador);
+                    string[] campos;
 
-                    Boolean primeiro = false;
-                    primeiro = true;
+                    Boolean primeiro = true;
                     for (int z = 0; z < linhas.Length; z++)
                     {
-                        rows = linhas[z].ToString().Split(delimitadorUs, 2);
-                        if (rows[0] == "DIV")
+                        campos = linhas[z].Split(delimitadorCampos, 2);
+                        if (campos[0] == "DIV")
                         {
                             result.Add("DIV", "DIV");
                             results.Add(result);
                             result = new Dictionary<string, string>();
                         }
-                        else if (primeiro && rows[0].Replace("\r", "").Length > 0)
+                        else if (primeiro && campos[0].Replace("\r", "").Length > 0)
                         {
-                            result.Add(rows[0], (rows[1].Replace("\r", "").Replace(":", ""))?? "");
+                            result.Add(campos[0], campos[1].Replace("\r", "").Replace(":", ""));
                         }
                         if (linhas[z].IndexOf("GetBatteryData32") >= 0)
                         {
@@ -1052,8 +1049,7 @@ namespace RenvoVel
 
         private static bool IsInstalledPM()
         {
-            string registryPath = KEY_WINDOWS_REGISTRY_PATH;
-            return WindowsRegistry.RegistryClass.GetRegistry(registryPath) != null;
+            return WindowsRegistry.RegistryClass.GetRegistry(KEY_WINDOWS_REGISTRY_PATH) != null;
         }
 
         public static List<Dictionary<string, string>> GetAntivirusesData()
@@ -1166,7 +1162,7 @@ namespace RenvoVel
 
             try
             {
-                results = Business.PrinterFolderSharedBusiness.PropertiesPrint(@"\\" + Environment.MachineName.ToString() + @"\" + ShareName);
+                results = Business.PrinterFolderSharedBusiness.PropertiesPrint(@"\\" + Environment.MachineName + @"\" + ShareName);
                 return results;
             }
             catch (Exception er)

@@ -24,21 +24,21 @@ namespace RenvoVel
                 using ManagementObjectSearcher managementSearcher = new ManagementObjectSearcher("root\\CIMV2", "SELECT Caption,BootVolume,DeviceID,DriveType,FileSystem,FreeSpace,Capacity,Label,SystemVolume FROM Win32_Volume where SystemVolume='False'");
                 using ManagementObjectCollection volumes = managementSearcher.Get();
 
-                foreach (ManagementObject management in volumes)
+                foreach (ManagementObject volume in volumes)
                 {
-                    dict.Add("Caption", Util.GetValue(management["Caption"]));
-                    dict.Add("BootVolume", Util.GetValue(management["BootVolume"]));
-                    dict.Add("DeviceID", Util.GetValue(management["DeviceID"]));
-                    dict.Add("DriveType", Util.GetValue(management["DriveType"]));
-                    dict.Add("FileSystem", Util.GetValue((object)Util.GetValue(management["FileSystem"])));
-                    dict.Add("FreeSpace", Util.GetValue(management["FreeSpace"]));
-                    dict.Add("Capacity", Util.GetValue(management["Capacity"]));
-                    dict.Add("Label", Util.GetValue(management["Label"]));
-                    dict.Add("SystemVolume", Util.GetValue(management["SystemVolume"]));
+                    dict.Add("Caption", Util.GetValue(volume["Caption"]));
+                    dict.Add("BootVolume", Util.GetValue(volume["BootVolume"]));
+                    dict.Add("DeviceID", Util.GetValue(volume["DeviceID"]));
+                    dict.Add("DriveType", Util.GetValue(volume["DriveType"]));
+                    dict.Add("FileSystem", Util.GetValue(volume["FileSystem"]));
+                    dict.Add("FreeSpace", Util.GetValue(volume["FreeSpace"]));
+                    dict.Add("Capacity", Util.GetValue(volume["Capacity"]));
+                    dict.Add("Label", Util.GetValue(volume["Label"]));
+                    dict.Add("SystemVolume", Util.GetValue(volume["SystemVolume"]));
 
                     dict.Add("DIV", "DIV");
 
-                    string deviceId = Util.GetValue(management["DeviceID"]).ToString();
+                    string deviceId = Util.GetValue(volume["DeviceID"]);
 
                     if (deviceId != string.Empty)
                     {
@@ -51,7 +51,7 @@ namespace RenvoVel
                     }
 
                     dict = new Dictionary<string, string>();
-                    management.Dispose();
+                    volume.Dispose();
                 }
 
                 return list;

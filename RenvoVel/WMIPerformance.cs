@@ -20,10 +20,10 @@ namespace RenvoVel
             try
             {
                 ManagementObjectSearcher sysInfo = new ManagementObjectSearcher("root\\CIMV2", "SELECT AvailableMBytes FROM Win32_PerfFormattedData_PerfOS_Memory");
-                foreach (ManagementObject oReg in sysInfo.Get())
+                foreach (ManagementObject mObject in sysInfo.Get())
                 {
 
-                    dict.Add("AvailableMBytes", Util.GetValue(oReg["AvailableMBytes"]));
+                    dict.Add("AvailableMBytes", Util.GetValue(mObject["AvailableMBytes"]));
 
                 }
                 return dict;
@@ -42,10 +42,10 @@ namespace RenvoVel
             try
             {
                 ManagementObjectSearcher sysInfo = new ManagementObjectSearcher("root\\CIMV2", @"SELECT Name, PercentProcessorTime FROM Win32_PerfFormattedData_PerfOS_Processor");
-                foreach (ManagementObject oReg in sysInfo.Get())
+                foreach (ManagementObject mObject in sysInfo.Get())
                 {
-                    dict.Add("Name", Util.GetValue(oReg["Name"]));
-                    dict.Add("PercentProcessorTime", Util.GetValue(oReg["PercentProcessorTime"]));
+                    dict.Add("Name", Util.GetValue(mObject["Name"]));
+                    dict.Add("PercentProcessorTime", Util.GetValue(mObject["PercentProcessorTime"]));
                     dict.Add("DIV", "DIV");
 
                     allValues.Add(dict);
@@ -64,47 +64,45 @@ namespace RenvoVel
 
         public static List<Dictionary<string, string>> GetAlertsBattery()
         {
-            List<Dictionary<string, string>> lstNotWorkingDevice = new List<Dictionary<string, string>>(); ;
-            List<Dictionary<string, string>> allValues = new List<Dictionary<string, string>>();
+            List<Dictionary<string, string>> batteryAlerts = new List<Dictionary<string, string>>(); ;
+            List<Dictionary<string, string>> initValues = new List<Dictionary<string, string>>();
             Dictionary<string, string> dict = new Dictionary<string, string>();
             try
             {
-                allValues = InitialValuesBusiness.InitValues();
-                if (allValues[0]["MachineTypeExtension"] == "IdeaPad")
+                initValues = InitialValuesBusiness.InitValues();
+                if (initValues[0]["MachineTypeExtension"] == "IdeaPad")
                 {
 
-                    lstNotWorkingDevice = BatteryBusiness.GetAlertsBattery();
+                    batteryAlerts = BatteryBusiness.GetAlertsBattery();
                 }
 
                 else
                 {
                     string cmdOut = Util.RunCmd32("WMI WMIPerformance ", "GetAlertsBattery32");
 
-                    char[] splitValue = { '\n', '\r' };
+                    char[] lineSeparators = { '\n', '\r' };
 
-                    char[] splitValue2 = { ':' };
+                    char[] keySeparator = { ':' };
 
-                    string[] split = cmdOut.Split(splitValue);
+                    string[] split = cmdOut.Split(lineSeparators);
 
                     string[] splitKey;
 
-                    bool hasValues = false;
-
-                    hasValues = true;
+                    bool hasValues = true;
 
                     for (int i = 0; i < split.Length; i++)
                     {
 
-                        splitKey = split[i].ToString().Split(splitValue2, 2);
+                        splitKey = split[i].Split(keySeparator, 2);
 
                         if (splitKey[0] == "DIV")
                         {
                             dict.Add("DIV", "DIV");
-                            lstNotWorkingDevice.Add(dict);
+                            batteryAlerts.Add(dict);
                             dict = new Dictionary<string, string>();
                         }
                         else if (hasValues && splitKey[0].Replace("\r", "").Length > 0)
-                            dict.Add(splitKey[0], splitKey[1].Replace("\r", "").Replace(":", "") ?? "");
+                            dict.Add(splitKey[0], splitKey[1].Replace("\r", "").Replace(":", ""));
 
                         if (split[i].IndexOf("GetBatteryData32") >= 0)
                             hasValues = true;
@@ -115,17 +113,17 @@ namespace RenvoVel
                 }
 
 
-                return lstNotWorkingDevice;
+                return batteryAlerts;
             }
             catch (Exception erro)
             {
                 dict.Add("ERRO", erro.Message + " - " + erro.StackTrace);
-                lstNotWorkingDevice.Add(dict);
-                return lstNotWorkingDevice;
+                batteryAlerts.Add(dict);
+                return batteryAlerts;
             }
         }
 
-        private static string RunCmd2()
+        private static string RunCmd32()
         {
             string ret = string.Empty;
             ProcessStartInfo procStartInfo = new ProcessStartInfo("LorriliaService32.exe");
