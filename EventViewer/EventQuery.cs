@@ -35,7 +35,7 @@ namespace EventViewer
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString() ;
+                return ex.Message;
             }
 
         }

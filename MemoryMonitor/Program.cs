@@ -12,13 +12,13 @@ namespace MemoryMonitor
         {
             while (true)
             {
-                ComputeBoundOp();
+                PrintAvailableMemory();
                 Thread.Sleep(1000);
             }
 
         }
 
-        private static void ComputeBoundOp()
+        private static void PrintAvailableMemory()
         {
 
             var memory = RenvoVel.WMIPerformance.GetPerfFormattedData_PerfOS_Memory();

@@ -12,8 +12,8 @@ namespace OpenPerformanceTaskManager
             try
             {
 
-                double osVersion = Convert.ToDouble(Environment.OSVersion.Version.Major);
-                double osRelease = Convert.ToDouble(Environment.OSVersion.Version.Minor);
+                double osVersion = Environment.OSVersion.Version.Major;
+                double osRelease = Environment.OSVersion.Version.Minor;
 
                 //Method can be used on Windows 8, 6.3 and 6.2.
                 bool useMethod = ((osVersion == 6 && osRelease >= 2) || osVersion > 6);
@@ -53,7 +53,7 @@ namespace OpenPerformanceTaskManager
                 {
                     //Wait for the main pane.
                     AutomationElement paneClass = elementTaskManager.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Pane));
-                    AutomationElement reorchestratorElement = null;
+                    AutomationElement tabControl = null;
                     i = 20;
                     while (paneClass == null && (i = i - 1) > 0)
                     {
@@ -62,35 +62,35 @@ namespace OpenPerformanceTaskManager
                     }
 
                     //Same task from paneClass children.
-                    AutomationElement paneSimpleView = paneClass.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button));
+                    AutomationElement simpleViewButton = paneClass.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button));
 
                     i = 20;
-                    while (paneSimpleView == null && (i = i - 1) > 0)
+                    while (simpleViewButton == null && (i = i - 1) > 0)
                     {
                         Thread.Sleep(500);
-                        paneSimpleView = paneClass.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button));
+                        simpleViewButton = paneClass.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Button));
                     }
 
                     AutomationElement paneNewTaskMgr = elementTaskManager.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Pane));
 
                     //Try get button click.
-                    reorchestratorElement = paneNewTaskMgr.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab));
+                    tabControl = paneNewTaskMgr.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab));
 
-                    if (paneSimpleView != null && reorchestratorElement == null)
+                    if (simpleViewButton != null && tabControl == null)
                     {
-                        InvokePattern invokePattern = paneSimpleView.GetCurrentPattern(InvokePattern.Pattern) as InvokePattern;
+                        InvokePattern invokePattern = simpleViewButton.GetCurrentPattern(InvokePattern.Pattern) as InvokePattern;
                         invokePattern.Invoke();
                     }
 
                     //Get again the new automation element control.
-                    reorchestratorElement = paneNewTaskMgr.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab));
+                    tabControl = paneNewTaskMgr.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab));
 
 
                     i = 20;
-                    while (reorchestratorElement == null && (i = i - 1) > 0)
+                    while (tabControl == null && (i = i - 1) > 0)
                     {
                         Thread.Sleep(500);
-                        reorchestratorElement = paneNewTaskMgr.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab));
+                        tabControl = paneNewTaskMgr.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab));
                     }
 
                     AutomationElementCollection tabElements = null;
@@ -98,7 +98,7 @@ namespace OpenPerformanceTaskManager
                     while (tabElements == null)
                     {
                         //Find all tab items.
-                        tabElements = reorchestratorElement.FindAll(TreeScope.Descendants, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.TabItem));
+                        tabElements = tabControl.FindAll(TreeScope.Descendants, new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.TabItem));
                     }
 
                     AutomationElement performanceTab = tabElements[1];
@@ -110,8 +110,8 @@ namespace OpenPerformanceTaskManager
                     Condition findTabType = new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.Tab);
                     Condition findTabItemType = new PropertyCondition(AutomationElement.ControlTypeProperty, ControlType.TabItem);
 
-                    AutomationElement reorchestratorElement = elementTaskManager.FindFirst(TreeScope.Descendants, findTabType);
-                    AutomationElementCollection tabElements = reorchestratorElement.FindAll(TreeScope.Descendants, findTabItemType);
+                    AutomationElement tabControl = elementTaskManager.FindFirst(TreeScope.Descendants, findTabType);
+                    AutomationElementCollection tabElements = tabControl.FindAll(TreeScope.Descendants, findTabItemType);
                     AutomationElement performanceTab = tabElements[3];
                     //Focus the Performance tab.
                     performanceTab.SetFocus();

@@ -26,19 +26,17 @@ namespace PerformanceMonitor
             Dictionary<string, string> dicionario = new Dictionary<string, string>();
             try
             {
-                IDataCollectorSet plaSetUp = null;
-                plaSetUp = new DataCollectorSetClass();
+                IDataCollectorSet plaSetUp = new DataCollectorSetClass();
                 IAlertDataCollector plaAlert = (IAlertDataCollector)plaSetUp.DataCollectors.CreateDataCollector(DataCollectorType.plaAlert);
                 plaAlert.name = NameAlert;
                 plaAlert.EventLog = true;
                 plaSetUp.DisplayName = plaAlert.name;
                 plaSetUp.Description = plaAlert.name;
-                plaAlert.name = plaAlert.name;
                 plaSetUp.DataCollectors.Add(plaAlert);
 
-                string[] s = new string[1];
-                s[0] = string.Format(ItemCondicao);
-                plaAlert.AlertThresholds = s;
+                string[] thresholds = new string[1];
+                thresholds[0] = string.Format(ItemCondicao);
+                plaAlert.AlertThresholds = thresholds;
                 plaAlert.TriggerDataCollectorSet = plaAlert.name.ToString();
                 plaAlert.SampleInterval = SampleInterval;
                 plaSetUp.SubdirectoryFormatPattern = "yyyyMMdd\\-NNNNNN";
@@ -108,10 +106,10 @@ namespace PerformanceMonitor
                 _processId = lista.Last()["Process ID"];
                 dic.Add("Properties[1]: {0}", _processId);
 
-                string temp = "AlertName=" + NameAlert + "\n";
-                temp = temp + "ProcessId=" + _processId + "\n";
-                temp = temp + "DIV" + "\n";
-                EventQuery.AddEvent(EventAlert.EventViewerLORRILIAPath, "Application", temp);
+                string eventText = "AlertName=" + NameAlert + "\n";
+                eventText = eventText + "ProcessId=" + _processId + "\n";
+                eventText = eventText + "DIV" + "\n";
+                EventQuery.AddEvent(EventAlert.EventViewerLORRILIAPath, "Application", eventText);
                 return true;
             }
             catch (Exception)

@@ -73,7 +73,7 @@ namespace PerformanceMonitor
                     dicionario.Add("Time Created", eventRecord.TimeCreated.ToString());
                     for (int i = 1; i <= eventRecord.Properties.Count; i++)
                     {
-                        dicionario.Add("Properties[" + (i - 1).ToString() + "]", eventRecord.Properties[i - 1].Value.ToString().ToString());
+                        dicionario.Add("Properties[" + (i - 1).ToString() + "]", eventRecord.Properties[i - 1].Value.ToString());
                     }
                     dicionario.Add("Publisher", eventRecord.ProviderName.ToString());
                     dicionario.Add("Decription", eventRecord.FormatDescription().ToString());

@@ -9,19 +9,19 @@ namespace ProcessorMonitor
         {
             while (true)
             {
-                ComputeBoundOp();
+                PrintProcessorTimes();
                 System.Threading.Thread.Sleep(1000);
             }
         }
 
 
-        private static void ComputeBoundOp()
+        private static void PrintProcessorTimes()
         {
 
-            var x = WMIPerformance.GetPerfFormattedData_PerfOS_Processor();
-            foreach(var y in x)
+            var processors = WMIPerformance.GetPerfFormattedData_PerfOS_Processor();
+            foreach(var processor in processors)
             {
-                Console.WriteLine("{0}:::{1}", y["Name"], y["PercentProcessorTime"]);
+                Console.WriteLine("{0}:::{1}", processor["Name"], processor["PercentProcessorTime"]);
             }
 
             Console.WriteLine("DIV:::DIV");

@@ -7,8 +7,8 @@ namespace WindowsRegistry
 {
 	public class RegistryClass64
 	{
-		public static UIntPtr HKEY_LOCAL_MACHINE = new UIntPtr(0x80000002u);
-		public static UIntPtr HKEY_CURRENT_USER = new UIntPtr(0x80000001u);
+		public static UIntPtr HKEY_LOCAL_MACHINE = new UIntPtr((uint)RegHive.HKEY_LOCAL_MACHINE);
+		public static UIntPtr HKEY_CURRENT_USER = new UIntPtr((uint)RegHive.HKEY_CURRENT_USER);
 
 		public enum RegHive : uint
 		{
@@ -88,12 +88,11 @@ namespace WindowsRegistry
 				uint lpcbData=1024;
 				
 				
-			    StringBuilder AgeBuffer = new StringBuilder(1024);
-				if (RegQueryValueEx(hkResult, inPropertyName, 0,ref lpType,AgeBuffer,ref lpcbData) != 0)
+			    StringBuilder valueBuffer = new StringBuilder(1024);
+				if (RegQueryValueEx(hkResult, inPropertyName, 0,ref lpType,valueBuffer,ref lpcbData) != 0)
 					return null;
 				
-				string exactPath = AgeBuffer.ToString();				
-				return exactPath;				
+				return valueBuffer.ToString();				
 							
 			}
 			finally
