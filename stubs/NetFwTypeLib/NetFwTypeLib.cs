@@ -39,9 +39,9 @@ namespace NetFwTypeLib
                             using (var p = k.OpenSubKey(name))
                             {
                                 int cat = Convert.ToInt32(p.GetValue("Category", 0));
-                                types |= cat == 2 ? 1 : cat == 1 ? 2 : 4;
+                                types |= (int)(cat == 2 ? NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_DOMAIN : cat == 1 ? NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PRIVATE : NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PUBLIC);
                             }
-                return types == 0 ? 4 : types;
+                return types == 0 ? (int)NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PUBLIC : types;
             }
         }
 
