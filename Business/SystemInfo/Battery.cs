@@ -65,7 +65,7 @@ namespace Business.SystemInfo
                 char[] cfSplitter = { ':' };
                 string[] lines = retorno.Split(splitter);
                 string[] lineSplit;
-                bool flag = true;
+                bool hasValues = true;
                 for (int i = 0; i < lines.Length; i++)
                 {
                     lineSplit = lines[i].Split(cfSplitter, 2);
@@ -76,13 +76,13 @@ namespace Business.SystemInfo
                         batteryInfoLists.Add(properties);
                         properties = new Dictionary<string, string>();
                     }
-                    else if (flag && lineSplit[0].Replace("\r", "").Length > 0)
+                    else if (hasValues && lineSplit[0].Replace("\r", "").Length > 0)
                     {
                         properties.Add(lineSplit[0], lineSplit[1].Replace("\r", "").Replace(":", "")??"");
                     }
                     if (lines[i].IndexOf("GetBatteryData32") >= 0)
                     {
-                        flag = true;
+                        hasValues = true;
                     }
                 }
                 if (properties.Count > 0)
